@@ -1,0 +1,21 @@
+using System;
+using System.Runtime.Serialization;
+
+using Welrenia.Avalon.Communication.Annotations;
+
+using Welrenia.Avalon.Communication.DataObject.DTO.Account;
+using Welrenia.Avalon.Communication.DataObject.Interfaces;
+
+namespace RalvoZa.Controllers.Game.Game
+{
+    /// <summary>
+    /// Adds the user named by UserId to the caller's ignore list.
+    /// </summary>
+    [DataContract]
+    [ApiRoute("/user/IgnoreUser", Welrenia.Avalon.Communication.DataObject.DTO.Account.ERouteVerb.GET)]
+    public class IgnoreUser : IReturn<IgnoreUserResponse>
+    {
+        [DataMember]
+        public Guid UserId { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+using Welrenia.Avalon.Communication.DataObject.Interfaces;
+
+namespace Welrenia.Avalon.Communication.DataObject.DTO.Account;
+/// <summary>
+/// Reply to SetGuildDefault; Success reports whether the default was changed.
+/// </summary>
+[DataContract]
+public class SetGuildDefaultResponse : IResponse, IHasSuccess
+{
+  [DataMember]
+  public bool Success { get; set; }
+}
