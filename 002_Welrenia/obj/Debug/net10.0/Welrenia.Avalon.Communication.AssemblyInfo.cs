@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("Welrenia.Avalon.Communication")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+85da8de4d573bedd9249e6e5a1dde3cfe3c0dec6")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+7cb98a5b9520cae1729307830d7c40ddc165844f")]
 [assembly: System.Reflection.AssemblyProductAttribute("Welrenia.Avalon.Communication")]
 [assembly: System.Reflection.AssemblyTitleAttribute("Welrenia.Avalon.Communication")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]

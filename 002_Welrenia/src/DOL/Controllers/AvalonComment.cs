@@ -1,15 +1,6 @@
 using System;
-using Welrenia.Avalon.Communication.DataObject.Interfaces.Account;
-using Welrenia.Avalon.Communication.Process.Controller.Service;
-using Welrenia.Avalon.Communication.Process.Controller;
 using RalvoZa;
-using Core.Database.Tables;
 using System.Net.Http;
-using Welrenia.Avalon.Communication.DataObject.DTO.Model;
-using Welrenia.Avalon.Communication.DataObject.DTO.Ranking;
-using Welrenia.Avalon.Communication.DataObject.DTO.User;
-using Welrenia.Avalon.Tournaments.TournamentService;
-using DOL.Records;
 
 namespace DOL.Controllers
 {

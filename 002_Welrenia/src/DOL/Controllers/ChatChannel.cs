@@ -2,13 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
-using Welrenia.Avalon.Communication.DataObject.DTO.Enums;
-using Welrenia.Avalon.Communication.DataObject.DTO.Services;
 using Welrenia.Avalon.Communication.DataObject.Interfaces;
-using Welrenia.Avalon.Communication.DataObject.Interfaces.AccessControl;
-using Welrenia.Avalon.Communication.DataObject.Interfaces.Account;
-using Welrenia.Avalon.Core.DataModel;
-using Welrenia.Avalon.Communication.DataObject.DTO.Arena;
 
 namespace DOL.Controllers
 {

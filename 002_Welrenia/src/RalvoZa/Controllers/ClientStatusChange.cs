@@ -4,11 +4,7 @@ using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using Welrenia.Avalon.Communication.DataObject.DTO.Draft;
-using Welrenia.Avalon.Communication.DataObject.DTO.Enums;
-using Welrenia.Avalon.Communication.DataObject.DTO.Extension;
 using Welrenia.Avalon.Communication.DataObject.Interfaces;
-using Welrenia.Avalon.Core.DataModel;
-using DOL.Controllers.Queue.Queue;
 
 namespace RalvoZa.Controllers
 {

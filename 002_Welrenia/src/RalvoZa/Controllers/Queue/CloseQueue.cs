@@ -1,7 +1,6 @@
 using Welrenia.Avalon.Communication.DataObject.DTO.Account;
 using Welrenia.Avalon.Communication.DataObject.Interfaces;
 using System.Runtime.Serialization;
-using Core.Database.Tables;
 
 namespace RalvoZa.Controllers.Queue;
 

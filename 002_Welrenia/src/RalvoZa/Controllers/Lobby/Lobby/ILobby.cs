@@ -1,4 +1,3 @@
-using Welrenia.Avalon.Communication.DataObject.DTO.Lobby;
 using System;
 using System.Collections.Generic;
 

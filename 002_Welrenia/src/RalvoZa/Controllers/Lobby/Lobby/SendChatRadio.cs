@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using Welrenia.Avalon.Communication.DataObject.DTO.Account;
-using Welrenia.Avalon.Communication.DataObject.DTO.Chat;
 using Welrenia.Avalon.Communication.DataObject.Interfaces;
 
 namespace RalvoZa.Controllers.Lobby.Lobby;
