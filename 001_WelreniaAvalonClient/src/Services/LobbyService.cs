@@ -153,7 +153,7 @@ namespace Welrenia.Avalon.Client.Services
             try
             {
                 await HttpUtil.Request<SubscribeViewResponse>(_loginService.GetDefaultAuthClient(),
-                    new SubscribeView() { Subscription = RalvoZa.Controllers.Group.EViewSubscription.Lobby });
+                    new SubscribeView() { Subscription = RalvoZa.Controllers.Group.EViewSubscription.LobbyList });
                 await RefreshLobbies(new List<Guid>());
             }
             catch (Exception e)

@@ -269,13 +269,13 @@ namespace Welrenia.Avalon.Client.Services
         public event Action<AvalonChatChannel> ChannelUpdateRequested;
         private void OnAvalonChatMessage(ChannelUpdatedEvent channelUpdatedEvent)
         {
-            // Only Created and Left are handled. Other chat events are ignored.
+            // Only ChannelUpdated and LeaveChannel are handled. Other chat events are ignored.
             switch (channelUpdatedEvent.ChatEvent)
             {
-                case ESignalRChatEvent.Created:
+                case ESignalRChatEvent.ChannelUpdated:
                     ChannelUpdateRequested?.Invoke(channelUpdatedEvent.Channel);
                     break;
-                case ESignalRChatEvent.Left:
+                case ESignalRChatEvent.LeaveChannel:
                     ChannelLeaveRequested?.Invoke(channelUpdatedEvent.Channel);
                     break;
             }

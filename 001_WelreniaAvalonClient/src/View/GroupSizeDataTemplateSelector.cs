@@ -20,8 +20,8 @@ public class GroupSizeDataTemplateSelector : DataTemplateSelector
         if (item is ENumberMatchType searchRangeType) return searchRangeType switch
         {
             ENumberMatchType.Equals => EqualsTemplate,
-            ENumberMatchType.GreaterThanOrEquals => GreaterThanOrEqualsTemplate,
-            ENumberMatchType.LessThanOrEquals => LessThanOrEqualsTemplate,
+            ENumberMatchType.GreaterThanOrEqual => GreaterThanOrEqualsTemplate,
+            ENumberMatchType.LessThanOrEqual => LessThanOrEqualsTemplate,
             _ => base.SelectTemplate(item, container)
         };
 

@@ -20,7 +20,7 @@ namespace Welrenia.Avalon.Client.View
         /// Both GroupSize and GroupSizeType may also be null.
         /// </summary>
         private int? _groupSize = 0;
-        private ENumberMatchType? _groupSizeType = ENumberMatchType.GreaterThanOrEquals;
+        private ENumberMatchType? _groupSizeType = ENumberMatchType.GreaterThanOrEqual;
         private int _minimumOverviewMatchCount;
         private int _minimumPlayerMatchCount;
         /// <summary>

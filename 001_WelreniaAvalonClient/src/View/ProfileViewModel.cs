@@ -602,8 +602,8 @@ public class ProfileViewModel : INotifyPropertyChanged, IConnectedHomeView
     /// Computed from several sources, so every method that changes one of these filters raises it
     /// explicitly.
     /// </summary>
-    public bool IsDefaultFilters => (SelectedDateFilter == ESearchRangeType.MaxSearch) &&
-                                    (SelectedResultFilter == EScoreboardResultFilter.Both) &&
+    public bool IsDefaultFilters => (SelectedDateFilter == ESearchRangeType.Any) &&
+                                    (SelectedResultFilter == EScoreboardResultFilter.Any) &&
                                     (FilterGroupSize == 0) &&
                                     (FilterGroupSize == 0) &&
                                     FilterGroupType == ENumberMatchType.Total &&
@@ -1329,7 +1329,7 @@ public class ProfileViewModel : INotifyPropertyChanged, IConnectedHomeView
                 var uo = new UniqueChatObjectItemModel
                 {
                     DisplayName = $"Profile {user.Name}",
-                    Action = EChatMessageAction.ProfileAction, Id = 0, UniqueId = user.UserId, Index = 0
+                    Action = EChatMessageAction.OpenProfile, Id = 0, UniqueId = user.UserId, Index = 0
                 };
 
                 chatMessage.UniqueChatObject = uo.ConvertTo<ChatMessageObject>();
@@ -1347,7 +1347,7 @@ public class ProfileViewModel : INotifyPropertyChanged, IConnectedHomeView
                 uo = new UniqueChatObjectItemModel
                 {
                     DisplayName = $"Match #{item.MatchId.ToString("N0")}",
-                    Action = EChatMessageAction.MatchId,
+                    Action = EChatMessageAction.OpenScoreboard,
                     Id = item.MatchId,
                     UniqueId = item.UserId,
                     Index = 0
@@ -1816,8 +1816,8 @@ public class ProfileViewModel : INotifyPropertyChanged, IConnectedHomeView
                 ClearCheckedClassFilter();
                 SelectedPeersFilter.Clear();
                 SelectedFoesFilter.Clear();
-                SelectedDateFilter = ESearchRangeType.MaxSearch;
-                SelectedResultFilter = EScoreboardResultFilter.Both;
+                SelectedDateFilter = ESearchRangeType.Any;
+                SelectedResultFilter = EScoreboardResultFilter.Any;
                 FilterGroupSize = 0;
                 FilterGroupType = ENumberMatchType.Total;
                 PaginationMatchId = -1;

@@ -73,23 +73,23 @@ public class ArenaStatisticsDataTemplateSelector : DataTemplateSelector
             {
                 // Property names differ from enum names, e.g. DamageTaken uses TakenTemplate and
                 // CC uses CrowdControlTemplate.
-                case EVisibleArenaStatistics.DamageDone:
+                case EVisibleArenaStatistics.Damage_Given:
                     return DamageTemplate;
-                case EVisibleArenaStatistics.DamageTaken:
+                case EVisibleArenaStatistics.Damage_Taken:
                     return TakenTemplate;
-                case EVisibleArenaStatistics.HealingDone:
+                case EVisibleArenaStatistics.Healed:
                     return HealedTemplate;
-                case EVisibleArenaStatistics.SpellsCast:
+                case EVisibleArenaStatistics.Spells_Cast:
                     return SpellsTemplate;
-                case EVisibleArenaStatistics.CC:
+                case EVisibleArenaStatistics.Crowd_Control:
                     return CrowdControlTemplate;
                 case EVisibleArenaStatistics.Kills:
                     return KillsTemplate;
-                case EVisibleArenaStatistics.Abilities:
+                case EVisibleArenaStatistics.Abilities_Used:
                     return AbilitiesUsedTemplate;
-                case EVisibleArenaStatistics.StatDebuff:
+                case EVisibleArenaStatistics.Stat_Decreases:
                     return StatDebuffTemplate;
-                case EVisibleArenaStatistics.Interrupt:
+                case EVisibleArenaStatistics.Interrupt_Duration:
                     return InterruptTemplate;
                 // Enum values without a case, including any added later, get null rather than the
                 // base result.

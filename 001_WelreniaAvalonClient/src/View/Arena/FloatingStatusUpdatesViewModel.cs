@@ -215,7 +215,7 @@ public class FloatingStatusUpdatesViewModel : INotifyPropertyChanged, IDisposabl
             case EFloatingMessageType.Damage:
                 _dmgQueue.Enqueue(new FloatingStatItemModel { Value  = message.Value,  Crit = message.Crit });
                 break;
-            case EFloatingMessageType.Heal:
+            case EFloatingMessageType.Healing:
                 _healQueue.Enqueue(new FloatingStatItemModel { Value = message.Value, Crit = message.Crit });
                 break;
             case EFloatingMessageType.DamageTaken:

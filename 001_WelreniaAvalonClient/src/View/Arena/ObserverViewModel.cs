@@ -536,7 +536,7 @@ namespace Welrenia.Avalon.Client.View.Arena
                 EOverlayPlayerStatus? playerStatus = status.PlayerStatus;
                 if (status.Health.HasValue && status.Health == 0)
                 {
-                    playerStatus = EOverlayPlayerStatus.DEAD;
+                    playerStatus = EOverlayPlayerStatus.Dead;
                 }
                 player = new ObserverUserItemModel()
                 {
@@ -563,7 +563,7 @@ namespace Welrenia.Avalon.Client.View.Arena
                         // block further down then applies it, so a zero health always wins over
                         // whatever status the same update carried. Note that this changes the
                         // caller's object.
-                        status.PlayerStatus = EOverlayPlayerStatus.DEAD;
+                        status.PlayerStatus = EOverlayPlayerStatus.Dead;
                     }
                 }
 
@@ -1023,7 +1023,7 @@ namespace Welrenia.Avalon.Client.View.Arena
                     if (statisticUpdate.Abilities.HasValue)
                     {
                         ArenaStatisticCompositeItemModel stat = this.ArenaStatisticListModel.Statistics.FirstOrDefault(o => o
-                            .UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.ABILITIES);
+                            .UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.Abilities_Used);
                         if (stat != null)
                         {
                             stat.Stat = statisticUpdate.Abilities.Value;
@@ -1032,7 +1032,7 @@ namespace Welrenia.Avalon.Client.View.Arena
 
                     if (statisticUpdate.Cc.HasValue)
                     {
-                        ArenaStatisticCompositeItemModel stat = this.ArenaStatisticListModel.Statistics.FirstOrDefault(o => o.UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.CC);
+                        ArenaStatisticCompositeItemModel stat = this.ArenaStatisticListModel.Statistics.FirstOrDefault(o => o.UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.Crowd_Control);
                         if (stat != null)
                         {
                             stat.Stat = statisticUpdate.Cc.Value;
@@ -1042,7 +1042,7 @@ namespace Welrenia.Avalon.Client.View.Arena
                     if (statisticUpdate.Damage.HasValue)
                     {
                         ArenaStatisticCompositeItemModel stat = this.ArenaStatisticListModel.Statistics.FirstOrDefault(o => o
-                            .UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.DAMAGE);
+                            .UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.Damage_Given);
                         if (stat != null)
                         {
                             stat.Stat = statisticUpdate.Damage.Value;
@@ -1052,7 +1052,7 @@ namespace Welrenia.Avalon.Client.View.Arena
                     if (statisticUpdate.Debuffs.HasValue)
                     {
                         ArenaStatisticCompositeItemModel stat = this.ArenaStatisticListModel.Statistics.FirstOrDefault(o => o
-                            .UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.DEBUFFS);
+                            .UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.Stat_Decreases);
                         if (stat != null)
                         {
                             stat.Stat = statisticUpdate.Debuffs.Value;
@@ -1062,7 +1062,7 @@ namespace Welrenia.Avalon.Client.View.Arena
                     if (statisticUpdate.Healed.HasValue)
                     {
                         ArenaStatisticCompositeItemModel stat = this.ArenaStatisticListModel.Statistics.FirstOrDefault(o => o
-                            .UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.HEALING);
+                            .UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.Healed);
                         if (stat != null)
                         {
                             stat.Stat = statisticUpdate.Healed.Value;
@@ -1072,7 +1072,7 @@ namespace Welrenia.Avalon.Client.View.Arena
                     if (statisticUpdate.Interrupt.HasValue)
                     {
                         ArenaStatisticCompositeItemModel stat = this.ArenaStatisticListModel.Statistics.FirstOrDefault(o => o
-                            .UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.INTERRUPT);
+                            .UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.Interrupt_Duration);
                         if (stat != null)
                         {
                             // Unlike every other statistic, interrupt is divided by 1000 before it
@@ -1084,7 +1084,7 @@ namespace Welrenia.Avalon.Client.View.Arena
                     if (statisticUpdate.Kills.HasValue)
                     {
                         ArenaStatisticCompositeItemModel stat = this.ArenaStatisticListModel.Statistics.FirstOrDefault(o => o
-                            .UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.KILLS);
+                            .UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.Kills);
                         if (stat != null)
                         {
                             stat.Stat = statisticUpdate.Kills.Value;
@@ -1094,7 +1094,7 @@ namespace Welrenia.Avalon.Client.View.Arena
                     if (statisticUpdate.Taken.HasValue)
                     {
                         ArenaStatisticCompositeItemModel stat = this.ArenaStatisticListModel.Statistics.FirstOrDefault(o => o
-                            .UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.DAMAGE_TAKEN);
+                            .UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.Damage_Taken);
                         if (stat != null)
                         {
                             stat.Stat = statisticUpdate.Taken.Value;
@@ -1104,7 +1104,7 @@ namespace Welrenia.Avalon.Client.View.Arena
                     if (statisticUpdate.Spells.HasValue)
                     {
                         ArenaStatisticCompositeItemModel stat = this.ArenaStatisticListModel.Statistics.FirstOrDefault(o => o
-                            .UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.SPELLS);
+                            .UserId == statisticUpdate.UserId && o.Statistic == EVisibleArenaStatistics.Spells_Cast);
                         if (stat != null)
                         {
                             stat.Stat = statisticUpdate.Spells.Value;

@@ -159,7 +159,7 @@ public class CharacterMacroViewModel : INotifyPropertyChanged
                 new SetRecorderState()
                 {
                     MacroId = sequenceId,
-                    State = ERecorderState.getmacroid
+                    State = ERecorderState.Record
                 });
 
             if (stateRequest != null && stateRequest.Success)
@@ -173,7 +173,7 @@ public class CharacterMacroViewModel : INotifyPropertyChanged
                 new SetRecorderState()
                 {
                     MacroId = sequenceId,
-                    State = ERecorderState.end
+                    State = ERecorderState.Save
                 });
 
             if (stateRequest != null && stateRequest.Success)
@@ -406,7 +406,7 @@ public class CharacterMacroViewModel : INotifyPropertyChanged
         // Only successful pickups for the currently selected sequence are added; other updates are
         // dropped.
         if (update != null && SelectedSequence != null 
-            && update.MacroId == SelectedSequence.MacroId && update.State == EMacroRecorderAbilityState.successfulPickup)
+            && update.MacroId == SelectedSequence.MacroId && update.State == EMacroRecorderAbilityState.Added)
         {
             // The update can arrive off the UI thread, and the Abilities collection is bound to
             // the view.

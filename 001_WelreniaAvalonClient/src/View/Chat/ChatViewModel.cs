@@ -394,29 +394,26 @@ public class ChatViewModel : INotifyPropertyChanged
 				{
 					switch (msg.Action)
 					{
-						// These actions are accepted but do nothing here.
-						case EChatMessageAction.TogglePrivateRoom:
-						case EChatMessageAction.ProfileHistoryAll:
-						case EChatMessageAction.ProfileHistory:
-						case EChatMessageAction.Spectate:
+						// This action is accepted but does nothing here.
+						case EChatMessageAction.OpenLink:
 							break;
-						case EChatMessageAction.Lobby:
+						case EChatMessageAction.LobbyInvite:
 							await this.SubscriptionService.TryHandleJoinLobby(msg.UniqueId);
 							break;
-						case EChatMessageAction.ProfileRecentMatches:
+						case EChatMessageAction.OpenProfile:
 							// The profile is looked up by UniqueId in the shared user list. It is
 							// null when the user is not in that list.
 							await this.SubscriptionService.LoadProfileMatchHistory(0, GroupService.Instance.Users.FirstOrDefault(o => o.UserId == msg.UniqueId));
 							break;
-						case EChatMessageAction.RecruitUser:
+						case EChatMessageAction.OpenScoreboard:
 							// RecruitUser passes msg.Id, not UniqueId.
 							await this.SubscriptionService.LoadProfileMatchHistory(msg.Id);
 							break;
-						case EChatMessageAction.KingmakerBossMessage:
+						case EChatMessageAction.DraftSuggestPick:
 							// Depends on the static current draft view model being set.
 							DraftViewModel.CurrentDraftViewModel.HandleClickUniqueChat(msg);
 							break;
-						case EChatMessageAction.Replay:
+						case EChatMessageAction.ReplaySuggest:
 							// The spectate command is JSON in CustomData and is parsed with
 							// ConfigManager.IgnoreSerializerErrorSettings. A null result is
 							// skipped.

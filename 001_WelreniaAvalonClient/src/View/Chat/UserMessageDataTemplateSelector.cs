@@ -36,7 +36,7 @@ namespace Welrenia.Avalon.Client.View.Chat
                             return OpenScoreboardTemplate;
                         case EChatMessageAction.OpenLink:
                             return OpenLinkTemplate;
-                        case EChatMessageAction.DraftSuggest:
+                        case EChatMessageAction.DraftSuggestPick:
                             return DraftSuggestTemplate;
                         case EChatMessageAction.ReplaySuggest:
                             return ReplaySuggestTemplate;

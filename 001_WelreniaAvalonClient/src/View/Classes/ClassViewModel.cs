@@ -360,14 +360,14 @@ public class ClassViewModel : INotifyPropertyChanged, IConnectedHomeView
     {
         switch (ClassSearchFilterOptions.GroupSizeType)
         {
-            case ENumberMatchType.GreaterOrEqual:
-                ClassSearchFilterOptions.GroupSizeType = ENumberMatchType.LessOrEqual;
+            case ENumberMatchType.GreaterThanOrEqual:
+                ClassSearchFilterOptions.GroupSizeType = ENumberMatchType.LessThanOrEqual;
                 break;
-            case ENumberMatchType.LessOrEqual:
-                ClassSearchFilterOptions.GroupSizeType = ENumberMatchType.Equal;
+            case ENumberMatchType.LessThanOrEqual:
+                ClassSearchFilterOptions.GroupSizeType = ENumberMatchType.Equals;
                 break;
-            case ENumberMatchType.Equal:
-                ClassSearchFilterOptions.GroupSizeType = ENumberMatchType.GreaterOrEqual;
+            case ENumberMatchType.Equals:
+                ClassSearchFilterOptions.GroupSizeType = ENumberMatchType.GreaterThanOrEqual;
                 break;
         }
     }
@@ -378,7 +378,7 @@ public class ClassViewModel : INotifyPropertyChanged, IConnectedHomeView
     public async Task CmdClearGroupSizeFilterCommand()
     {
         ClassSearchFilterOptions.GroupSize = 0;
-        ClassSearchFilterOptions.GroupSizeType = ENumberMatchType.GreaterOrEqual;
+        ClassSearchFilterOptions.GroupSizeType = ENumberMatchType.GreaterThanOrEqual;
     }
     /// <summary>
     /// The compare command toggles. The first call compares PreviousSelectedPlayer (left) with

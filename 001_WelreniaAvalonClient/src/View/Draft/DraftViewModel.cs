@@ -813,7 +813,7 @@ public class DraftViewModel : INotifyPropertyChanged, IDisposable
             var data = new UniqueChatObjectItemModel
             {
                 DisplayName = arg,
-                Action = EChatMessageAction.DraftSuggest,
+                Action = EChatMessageAction.DraftSuggestPick,
                 Id = turnId,
                 UniqueId = userId,
                 Index = classId

@@ -194,9 +194,9 @@ namespace Welrenia.Avalon.Client.View.Home
             var permissions = typeof(EAvalonFeature);
             var userFeatures = System.Enum.GetValues(permissions).OfType<EAvalonFeature>().Select(o =>
             {
-                // MaxValue and Unknown are not selectable features. The null returned for them is
+                // All and None are not selectable features. The null returned for them is
                 // filtered out below.
-                if (o is EAvalonFeature.MaxValue || o is EAvalonFeature.Unknown)
+                if (o is EAvalonFeature.All || o is EAvalonFeature.None)
                     return null;
 
                 // Underscores become spaces for display, e.g. a member named A_B is listed as "A
@@ -227,8 +227,8 @@ namespace Welrenia.Avalon.Client.View.Home
             var permissions = typeof(EAvalonPermission);
             var userPermissions = System.Enum.GetValues(permissions).OfType<EAvalonPermission>().Select(o =>
             {
-                // MaxValue and Unknown are excluded here as they are for features.
-                if (o is EAvalonPermission.MaxValue || o is EAvalonPermission.Unknown)
+                // All and None are excluded here as they are for features.
+                if (o is EAvalonPermission.All || o is EAvalonPermission.None)
                     return null;
 
                 var model = new UserPermissionItemModel() { PermissionType = o, Name = o.ToString().Replace("_", " ") };

@@ -231,7 +231,7 @@ namespace Welrenia.Avalon.Client.View.Observe
             await CmdRefreshObserversCommand();
             await HttpUtil.Request<SubscribeViewResponse>(login, new SubscribeView
             {
-                Subscription = EViewSubscription.ObserveGameList
+                Subscription = EViewSubscription.ObserverList
             });
         }
 
@@ -243,7 +243,7 @@ namespace Welrenia.Avalon.Client.View.Observe
             await HttpUtil.Request<UnsubscribeViewResponse>(_loginService.GetDefaultAuthClient(),
                 new UnsubscribeView
                 {
-                    Subscription = EViewSubscription.ObserveGameList
+                    Subscription = EViewSubscription.ObserverList
                 });
         }
     }

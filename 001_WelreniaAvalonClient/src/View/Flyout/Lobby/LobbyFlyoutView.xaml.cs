@@ -26,11 +26,11 @@ public class LobbySettingVisibilityDataTemplateSelector : DataTemplateSelector
             }
             switch (lobbyItem.LobbySettings.LobbyVisibility)
             {
-                case RalvoZa.Controllers.Lobby.Lobby.ELobbyVisibility.FriendsOnly:
+                case RalvoZa.Controllers.Lobby.Lobby.ELobbyVisibility.Friends:
                     return this.FriendsOnlyTemplate;
                 case RalvoZa.Controllers.Lobby.Lobby.ELobbyVisibility.Public:
                     return this.PublicTemplate;
-                case RalvoZa.Controllers.Lobby.Lobby.ELobbyVisibility.Passworded:
+                case RalvoZa.Controllers.Lobby.Lobby.ELobbyVisibility.Private:
                     return this.PasswordedTemplate;
             }
         }
@@ -52,7 +52,7 @@ public class LobbyGameModeDataTemplateSelector : DataTemplateSelector
         {
             switch (lobbyGameMode)
             {
-                case RalvoZa.Controllers.Lobby.Lobby.ELobbyGameMode.CaptainDraft:
+                case RalvoZa.Controllers.Lobby.Lobby.ELobbyGameMode.Captain_Draft:
                     return this.CaptainDraftTemplate;
                 case RalvoZa.Controllers.Lobby.Lobby.ELobbyGameMode.Teams:
                     return this.TeamsTemplate;

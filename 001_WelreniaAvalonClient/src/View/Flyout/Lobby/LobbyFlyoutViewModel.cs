@@ -440,7 +440,7 @@ namespace Welrenia.Avalon.Client.View.Flyout.Lobby
                 var feature = new UniqueChatObjectItemModel
                 {
                     DisplayName = "Join Lobby",
-                    Action = EChatMessageAction.CmdJoinLobby,
+                    Action = EChatMessageAction.LobbyInvite,
                     Id = (int)EChatUniqueObjectId.LobbyKey,
                     UniqueId = CurrentLobby.LobbyId,
                     Index = 0

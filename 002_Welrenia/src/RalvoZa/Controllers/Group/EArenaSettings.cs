@@ -14,4 +14,6 @@ public enum EArenaSettings
     Skirmish = 8,
     Classic = 16,
     RvR = 32,
+    AllPick = 64,
+    RealmSpecific = 128,
 }

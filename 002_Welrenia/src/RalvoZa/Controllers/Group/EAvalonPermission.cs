@@ -61,6 +61,9 @@ public enum EAvalonPermission
     [Description("Allows users to post comments.")]
     Post_Comments = 2 << 15,
 
+    [Description("Allows users to observe any arena fight, whatever their other permissions.")]
+    ObserverOverride = 2 << 16,
+
     /// <summary>
     /// int.MaxValue sets every bit below the sign bit, so All includes every permission above.
     /// </summary>
