@@ -126,10 +126,10 @@ public partial class App : PrismApplication
                 {
                     Assembly entryAssembly = Assembly.GetEntryAssembly();
                     Assembly assembly = Assembly.GetExecutingAssembly();
-                    ProcessStartInfo startInfo = new ProcessStartInfo(Path.GetFileNameWithoutExtension(new FileInfo(entryAssembly.Location).FullName) + ".exe");
+                    ProcessStartInfo startInfo = new ProcessStartInfo(Path.Combine(Path.GetDirectoryName(entryAssembly.Location), Path.GetFileNameWithoutExtension(new FileInfo(entryAssembly.Location).FullName) + ".exe"));
                     startInfo.Arguments = $"-autologin -index={i + 1}";
                     startInfo.UseShellExecute = true;
-                    startInfo.WorkingDirectory = assembly.EscapedCodeBase;
+                    startInfo.WorkingDirectory = Path.GetDirectoryName(assembly.Location);
                     
                     var process = Process.Start(startInfo);
                     ChildProcessTracker.AddProcess(process);
