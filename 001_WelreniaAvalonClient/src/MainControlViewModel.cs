@@ -34,13 +34,10 @@ using log4net;
 using System.Reflection;
 using Welrenia.Avalon.Client.View.Home;
 using Welrenia.Avalon.Client.View.Web;
-using Welrenia.Avalon.Client.Services.GamePlayData;
-using Welrenia.Avalon.Client.View.Game.Scoreboard;
 using Microsoft.Web.WebView2.Core;
 using MahApps.Metro.Controls;
 using IDialogCoordinator = MahApps.Metro.Controls.Dialogs.IDialogCoordinator;
 using Welrenia.Avalon.Client.View.Profile;
-using Welrenia.Avalon.Client.View.Lobby;
 namespace Welrenia.Avalon.Client
 {
 

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Welrenia.Avalon.Client.Dialogs.CustomDialogs;
 using Welrenia.Avalon.Communication.Annotations;
 using log4net;
 using MahApps.Metro.Controls;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Welrenia.Avalon.Common;
 
 namespace Welrenia.Avalon.Client.View.Generic;
 

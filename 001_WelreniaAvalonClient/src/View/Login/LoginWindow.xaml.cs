@@ -96,7 +96,12 @@ public partial class LoginWindow : MetroWindow
         {
             _popupWindow = createResult.Window;
             if (createResult.WebView2 != null)
+            {
                 createResult.WebView2.NavigationStarting += WebView2OnNavigationStarting;
+                // CoreWebView2 is null when the popup's browser environment could not be created.
+                if (createResult.WebView2.CoreWebView2 != null)
+                    createResult.WebView2.CoreWebView2.WindowCloseRequested += NewWindowOnWindowCloseRequested;
+            }
         }
     }
 

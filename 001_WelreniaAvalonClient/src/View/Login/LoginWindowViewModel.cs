@@ -3,10 +3,7 @@ using Welrenia.Avalon.Client.ItemModel;
 using Welrenia.Avalon.Client.Services;
 using Welrenia.Avalon.Client.View.Dialog;
 using Welrenia.Avalon.Client.View.Home;
-using Welrenia.Avalon.Client.View.UserControls.InputWindow;
-using Welrenia.Avalon.Client.View.UserControls.LoginControl;
 using Welrenia.Avalon.Client.Util;
-using Welrenia.Avalon.Client.View.DataEditor.Builder.Views;
 using Welrenia.Avalon.Communication;
 using Welrenia.Avalon.Communication.Annotations;
 using Welrenia.Avalon.Communication.DataObject;
@@ -39,9 +36,6 @@ using Unity;
 using Unity.Lifetime;
 using System.Data.Common;
 using System.Management;
-using Welrenia.Avalon.Client.View.ContactList;
-using Welrenia.Avalon.Client.View.ItemPack;
-using Welrenia.Avalon.Client.View.Actor;
 
 namespace Welrenia.Avalon.Client.View.Login
 {
@@ -384,7 +378,7 @@ namespace Welrenia.Avalon.Client.View.Login
                     var loginUrl = LoginSettings.IsTestLogin ? "127.0.0.1:5003" : App.WelreniaWebsite;
                     var IPUrl = "https://" + loginUrl + "/avalon/";
                     webClient.BaseAddress = new Uri(IPUrl);
-                    var response = await webClient.Request(new Game.CheckMachineId() {MachineId = GetMachineId()});
+                    var response = await webClient.Request(new RalvoZa.Controllers.Game.Game.CheckMachineId() {MachineId = GetMachineId()});
                     if (response != null && response.Success && !string.IsNullOrWhiteSpace(response.Address)) {
                         ipResponse = response.Address;
                     } else {
@@ -689,6 +683,9 @@ namespace Welrenia.Avalon.Client.View.Login
 
         private void UpdateQuickLogin(string loginUsername)
         {
+            // AddRecentUsername has moved this name to the front of the recent names, which are
+            // kept in quicklogin.json.
+            ConfigManager.Instance.SaveSettings(ConfigManager.Instance.QuickLoginSettings);
         }
 
         private async Task HandleSuccessfulLogin()

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using Welrenia.Avalon.Client.Util;
 using Welrenia.Avalon.Client.View.Character;
-using Welrenia.Avalon.Client.View.Helper;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Web.WebView2.Core;

@@ -38,5 +38,13 @@ namespace Welrenia.Avalon.Client.View.Dialog.Content
         }
 
         public PasswordDialogContentViewModel ViewModel { get; }
+
+        /// <summary>
+        /// PasswordBox.Password is not bindable, so the typed text is copied into PasswordResponse.
+        /// </summary>
+        private void PasswordBox_OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            PasswordResponse = ((PasswordBox)sender).Password;
+        }
     }
 }
