@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using ControlzEx.Theming;
 using Gma.System.MouseKeyHook;
 using MahApps.Metro.Controls;
 using Microsoft.Web.WebView2.Core;

@@ -15,7 +15,6 @@ using Welrenia.Avalon.Client.Services;
 using Welrenia.Avalon.Client.View.Home;
 using Welrenia.Avalon.Communication.DataObject.DTO.Draft;
 using MahApps.Metro.IconPacks;
-using NDesk.Options;
 using Prism.Commands;
 using ServiceStack;
 
