@@ -147,31 +147,31 @@ namespace Welrenia.Avalon.Client.Services
                         {
                             switch (postType)
                             {
-                                case ERouteVerb.Put:
+                                case ERouteVerb.PUT:
                                     using (var content = new StringContent(data))
                                     {
                                         content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
                                         responseMessage = await activeClient.PutAsync(route, content);
                                     }
                                     break;
-                                case ERouteVerb.Delete:
+                                case ERouteVerb.DELETE:
                                     responseMessage = await activeClient.DeleteAsync(query);
                                     break;
-                                case ERouteVerb.Post:
+                                case ERouteVerb.POST:
                                     using (var content = new StringContent(data))
                                     {
                                         content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
                                         responseMessage = await activeClient.PostAsync(route, content);
                                     }
                                     break;
-                                case ERouteVerb.Patch:
+                                case ERouteVerb.PATCH:
                                     using (var content = new StringContent(data))
                                     {
                                         content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
                                         responseMessage = await activeClient.PatchAsync(route, content);
                                     }
                                     break;
-                                case ERouteVerb.Get:
+                                case ERouteVerb.GET:
                                     responseMessage = await activeClient.GetAsync(query);
                                     break;
                             }

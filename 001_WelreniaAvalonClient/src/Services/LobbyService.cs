@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Reflection;
 using System.Threading.Tasks;
+using RalvoZa.Controllers.Group;
 using RalvoZa.Controllers.Lobby.Lobby;
 using ServiceStack;
 using System.Collections.ObjectModel;

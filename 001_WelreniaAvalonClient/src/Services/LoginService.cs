@@ -14,28 +14,20 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using Welrenia.Avalon.Client.Config;
-using Welrenia.Avalon.Client.Core;
 using Welrenia.Avalon.Client.ItemModel;
-using Welrenia.Avalon.Client.Properties;
 using Welrenia.Avalon.Client.Services.Game;
 using Welrenia.Avalon.Client.View.Account;
 using Welrenia.Avalon.Client.View.Character;
 using Welrenia.Avalon.Client.View.Dialog;
 using Welrenia.Avalon.Client.View.Home;
 using Welrenia.Avalon.Client.View.Login;
-using Welrenia.Avalon.Client.ViewModel;
-using Welrenia.Avalon.Client.ViewModel.MacroView;
 using Welrenia.Avalon.Communication.DataObject.DTO.AvalonTest;
-using Welrenia.Avalon.Communication.DataObject.DTO.Login;
-using Welrenia.Avalon.Communication.DataObject.DTO.Media;
 using Welrenia.Avalon.Communication.DataObject.DTO.Replay;
 using Welrenia.Avalon.Communication.DataObject.Interfaces;
 using Microsoft.AspNetCore.SignalR.Client;
 using Newtonsoft.Json;
 using Prism.Commands;
 using Unity;
-using static Welrenia.Avalon.Client.ViewModel.MainControlViewModel;
-using static Welrenia.Avalon.Client.ViewModel.MainWindowViewModel;
 
 namespace Welrenia.Avalon.Client.Services
 {
@@ -54,7 +46,7 @@ namespace Welrenia.Avalon.Client.Services
         /// changes.
         /// </summary>
         private ObservableCollection<UserPermissionItemModel> _permissions = new(
-            Enum.GetValues(typeof(RalvoZa.Controllers.Group.EAvalonPermission))
+            System.Enum.GetValues(typeof(RalvoZa.Controllers.Group.EAvalonPermission))
                 .Cast<RalvoZa.Controllers.Group.EAvalonPermission>().Select(o => new UserPermissionItemModel()
                 {
                     PermissionType = o

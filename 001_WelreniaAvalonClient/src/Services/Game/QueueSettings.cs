@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using Welrenia.Avalon.Client.View.Home;
 using Welrenia.Avalon.Communication.Annotations;
-using Welrenia.Avalon.Communication.DataObject.Web.Inbound.User;
 using System.ComponentModel;
 
 namespace Welrenia.Avalon.Client.Services.Game;
