@@ -1,0 +1,31 @@
+using Welrenia.Avalon.Client.Config;
+
+namespace Welrenia.Avalon.Client.Services
+{
+    /// <summary>
+    /// Owns runtime.json: App saves it on exit, and this service, registered first, loads it into
+    /// ConfigManager.Instance.RuntimeSettings before the other services and views read it.
+    /// </summary>
+    public class RuntimeService : SubService
+    {
+        public override void Initialize()
+        {
+            // A missing or unreadable file gives the defaults.
+            ConfigManager.Instance.RuntimeSettings =
+                ConfigManager.Instance.LoadSettings(ConfigManager.Instance.RuntimeSettings);
+            base.Initialize();
+        }
+
+        public override void Login()
+        {
+        }
+
+        public override void Logout()
+        {
+        }
+
+        public override void OnGameStart()
+        {
+        }
+    }
+}
