@@ -8,25 +8,27 @@ using System.Security;
 using System.Threading.Tasks;
 using System.Windows;
 using Welrenia.Avalon.Communication.Annotations;
-using Welrenia.Avalon.Utility.Security;
+using Welrenia.Avalon.Client.Config;
 using Welrenia.Avalon.Client.ItemModel;
 using Welrenia.Avalon.Client.View.Dialog;
-using Welrenia.Avalon.Util;
 using Welrenia.Avalon.Communication.DataObject.DTO.Account;
 using ServiceStack;
 using Microsoft.AspNetCore.SignalR.Client;
 using Prism.Commands;
 using Unity;
-using Welrenia.Avalon.UI.Core.Clipboard;
 using Newtonsoft.Json;
 using System.Collections.ObjectModel;
-using Welrenia.Avalon.Communication.Client.SignalR;
 using Welrenia.Avalon.Communication.DataObject;
 using Welrenia.Avalon.Communication.DataObject.Interfaces;
 
 namespace Welrenia.Avalon.Client.Services.Game;
 
-public class GameLoginSettings : INotifyPropertyChanged
+/// <summary>
+/// Saved as gamelogin.json, of which only GamePath is written; the account selection comes from
+/// the server at each login.
+/// </summary>
+[JsonObject(MemberSerialization.OptIn)]
+public class GameLoginSettings : INotifyPropertyChanged, ISettingsFile
 {
     private ObservableCollection<LoginAccountItemModel> _accounts = new ObservableCollection<LoginAccountItemModel>();
     [JsonIgnore]
@@ -44,6 +46,45 @@ public class GameLoginSettings : INotifyPropertyChanged
     public DelegateCommand<object> DisconnectAccountCommand =>
         _disconnectAccountCommand ??= new DelegateCommand<object>(async delegate (object o) { await CmdDisconnectAccountCommand(o); });
 
+
+    private DelegateCommand _browseGamePathCommand;
+
+    /// <summary>
+    /// Lets the user pick the game executable. Cancelling keeps the current path.
+    /// </summary>
+    [JsonIgnore]
+    public DelegateCommand BrowseGamePathCommand => _browseGamePathCommand ??= new DelegateCommand(() =>
+    {
+        var dialog = new Microsoft.Win32.OpenFileDialog
+        {
+            Title = "Game executable",
+            Filter = "Game executable (*.exe;*.dll)|*.exe;*.dll",
+            FileName = GamePath ?? string.Empty
+        };
+        if (dialog.ShowDialog() == true)
+            GamePath = dialog.FileName;
+    });
+
+    [JsonIgnore]
+    public string FileName => "gamelogin.json";
+
+    private string _gamePath;
+
+    /// <summary>
+    /// Full path of the game executable that GameService launches. Unset until the user picks it.
+    /// </summary>
+    [JsonProperty]
+    public string GamePath
+    {
+        get => _gamePath;
+        set
+        {
+            if (value == _gamePath)
+                return;
+            _gamePath = value;
+            OnPropertyChanged();
+        }
+    }
 
     private bool _authenticating = false;
 
