@@ -7,7 +7,6 @@ using Welrenia.Avalon.Client.View.Draft;
 using Welrenia.Avalon.Client.View.Game;
 using Welrenia.Avalon.Client.View.Group;
 using Welrenia.Avalon.Client.View.Home;
-using Welrenia.Avalon.Client.View.Lobby;
 using Welrenia.Avalon.Client.View.Login;
 using Welrenia.Avalon.Client.View.Observe;
 using Welrenia.Avalon.Communication.DataObject.DTO.Account;
@@ -16,7 +15,6 @@ using Welrenia.Avalon.Communication.DataObject.DTO.Draft;
 using Welrenia.Avalon.Communication.DataObject.DTO.Replay;
 using Welrenia.Avalon.Communication.DataObject.SignalR;
 using DOL.Controllers;
-using DOL.GS;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.AspNetCore.SignalR.Client;
 using Newtonsoft.Json;
@@ -29,31 +27,20 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using ChatServer.Controllers;
-using Welrenia.Avalon.Common.Networking;
 using Unity;
 using DialogMessageItemModel = Welrenia.Avalon.Client.View.Dialog.DialogMessageItemModel;
 using RalvoZa.Controllers.Lobby.Lobby;
 using RalvoZa.Controllers;
 using RalvoZa.Controllers.Game.Game;
 using RalvoZa.Controllers.Group;
-using LegacyLib.DataObject.Web;
 using RalvoZa.Controllers.Group.Group;
-using DOL.GS.Styles;
 using Welrenia.Avalon.Client.Config;
-using CharacterInfo = DOL.GS.CharacterInfo;
 using System.Windows.Controls.Primitives;
-using Welrenia.Avalon.Client.ItemModel.Commands;
 using System.Drawing;
 using System.Windows.Resources;
 using MahApps.Metro.Controls;
 using static System.Collections.Specialized.BitVector32;
-using Welrenia.Avalon.Client.Audio;
-using Welrenia.Avalon.Client.Utilities;
-using Welrenia.Avalon.Communication.DataObject.Macro;
 using System.Net.WebSockets;
-using Welrenia.Avalon.Communication.DataObject.SignalR.Scraper;
-using DOL.Database;
 
 namespace Welrenia.Avalon.Client.Services
 {
@@ -92,6 +79,26 @@ namespace Welrenia.Avalon.Client.Services
 
         public override void Logout()
         {
+        }
+
+        /// <summary>
+        /// Ends the session from the client side, as a kick does: the main window logs out, which
+        /// logs out every sub-service and shows the login window, and the hub handlers are
+        /// removed so no further message is handled. False when that failed.
+        /// </summary>
+        public bool TryHandleLogout()
+        {
+            try
+            {
+                MainWindowViewModel.CurrentMainWindowViewModel?.CmdLogout().ConfigureAwait(false);
+                UnsubscribeSignalR();
+                return true;
+            }
+            catch (Exception e)
+            {
+                _log?.Warn(e);
+                return false;
+            }
         }
 
         public void UnsubscribeSignalR()
