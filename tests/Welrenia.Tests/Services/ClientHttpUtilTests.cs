@@ -1,0 +1,42 @@
+using Welrenia.Avalon.Communication.DataObject.DTO.Account;
+using Welrenia.Avalon.Communication.DataObject.DTO.AvalonTest;
+using Welrenia.Avalon.Communication.DataObject.Web;
+using Xunit;
+using ClientHttpUtil = Welrenia.Avalon.Client.Services.HttpUtil;
+
+namespace Welrenia.Tests.Services;
+
+[Collection(nameof(LoginServiceCollection))]
+public class ClientHttpUtilTests
+{
+    private readonly ServiceHost _host = new();
+
+    [Fact]
+    public async Task PostRoute_SendsJsonBody_AndIsLoggedWithItsVerb()
+    {
+        _host.MessageService.IsServerApiLoggingEnabled = true;
+        using var server = new LoopbackServer("{\"Success\":true}");
+        using var client = server.CreateClient();
+
+        await ClientHttpUtil.Request(client, new GetScoreboards { ArenaNickname = "Zed" });
+        await server.Handled;
+
+        Assert.Equal("POST", server.Method);
+        Assert.Contains("\"Zed\"", server.Body);
+        Assert.Equal(ERouteVerb.POST, Assert.Single(_host.MessageService.WebRequests).Verb);
+    }
+
+    [Fact]
+    public async Task GetRoute_SendsPropertiesInTheQuery()
+    {
+        using var server = new LoopbackServer("{\"Success\":true}");
+        using var client = server.CreateClient();
+        var userId = Guid.NewGuid();
+
+        await ClientHttpUtil.Request(client, new GetUser { UserId = userId });
+        await server.Handled;
+
+        Assert.Equal("GET", server.Method);
+        Assert.Contains("UserId=" + userId, server.Url.Query);
+    }
+}
