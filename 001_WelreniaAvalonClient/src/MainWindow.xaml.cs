@@ -128,8 +128,13 @@ namespace Welrenia.Avalon.Client
 
         public MainWindowViewModel Model { get; }
 
+        /// <summary>
+        /// Called at logout, when this per-login window is released: stops the view models' timers.
+        /// </summary>
         public void Dispose()
         {
+            Model?.Dispose();
+            MainControl?.Model?.Dispose();
         }
 
         /// <summary>

@@ -56,6 +56,8 @@ namespace Welrenia.Avalon.Client.View.Web
         {
             try
             {
+                // Restyles the scroll bars and clears the page background of each loaded page.
+                WebView2.ExecuteScriptAsync(_script);
             }
             catch (Exception) {}
         }
