@@ -11,9 +11,10 @@ using UserControl = System.Windows.Controls.UserControl;
 namespace Welrenia.Avalon.Client.View.Chat
 {
     /// <summary>
-    /// Interaction logic for ChatView.xaml
+    /// Interaction logic for ChatView.xaml. The home and draft views each hold one, so it is an
+    /// IMultiView.
     /// </summary>
-    public partial class ChatView : UserControl
+    public partial class ChatView : UserControl, IMultiView
     {
         public static readonly DependencyProperty ChatChannelsProperty = DependencyProperty.Register(
             "ChatChannels", typeof(ObservableCollection<ChatChannelItemModel>), typeof(ChatView),

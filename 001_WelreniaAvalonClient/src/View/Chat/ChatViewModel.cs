@@ -334,6 +334,8 @@ public class ChatViewModel : INotifyPropertyChanged
 
 	public async Task CmdSetSelectedListBoxUserWhisperCommand()
 	{
+		// The same pick as Tab or Enter while the candidate list shows.
+		this.SetWhisper(this.SelectedWhisperUser, this.ChatTextBox);
 	}
 
 	public event PropertyChangedEventHandler PropertyChanged;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Welrenia.Avalon.Client.Annotations;
 using Welrenia.Avalon.Client.View.Dialog;
 using Welrenia.Avalon.Communication.DataObject.DTO.Draft;
 

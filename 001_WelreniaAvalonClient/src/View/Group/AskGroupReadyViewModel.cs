@@ -2,13 +2,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using Welrenia.Avalon.Client.Annotations;
-using Welrenia.Avalon.Client.Common;
+using Welrenia.Avalon.Communication.Annotations;
 using Welrenia.Avalon.Client.Services;
 using Welrenia.Avalon.Client.View.Dialog;
 using Welrenia.Avalon.Communication.DataObject.DTO;
 using Welrenia.Avalon.Communication.DataObject.DTO.Draft;
-using Welrenia.Avalon.Communication.WPF;
 using Prism.Commands;
 
 namespace Welrenia.Avalon.Client.View.Group;

@@ -9,7 +9,7 @@ using Welrenia.Avalon.Client.ItemModel;
 using Welrenia.Avalon.Client.Services;
 using Welrenia.Avalon.Client.View.Character;
 using Welrenia.Avalon.Client.View.Settings;
-using Welrenia.Avalon.Common.Hubs;
+using Welrenia.Avalon.Client.View.Home;
 using log4net;
 using Prism.Commands;
 namespace Welrenia.Avalon.Client.View.Group;
@@ -83,6 +83,15 @@ public class GroupInviteDialogViewModel : INotifyPropertyChanged
 
     public async Task CmdToggleIgnoreUserCommand()
     {
+        // The invite comes from the group leader, so the leader is the user ignored or unignored
+        // through the home view's commands.
+        var leader = Group?.Leader;
+        if (leader == null) return;
+
+        if (leader.IsIgnored)
+            await HomeViewModel.CurrentHomeViewModel.CmdUnignoreUserCommand(leader);
+        else
+            await HomeViewModel.CurrentHomeViewModel.CmdIgnoreUserCommand(leader);
     }
     
     public async Task CmdToggleAllowFriendInviteCommand()

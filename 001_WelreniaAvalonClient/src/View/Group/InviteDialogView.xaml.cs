@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
-using Welrenia.Avalon.Common;
 
 namespace Welrenia.Avalon.Client.View.Group;
 

@@ -165,6 +165,7 @@ public class HomeSplashViewModel : INotifyPropertyChanged
 
     public async Task CmdOpenOverlayCommand()
     {
+        ApplicationCommands.ToggleGameOverlayCommand.Execute();
     }
 
     public async Task CmdOpenWelreniaWebsiteCommand()

@@ -38,7 +38,7 @@ public partial class HomeUserListView
     public HomeUserListViewModel Model { get; }
 
     private static List<EUserCategory> Categories => m_categories ??=
-        Enum.GetValues(typeof(EUserCategory)).OfType<EUserCategory>().ToList();
+        System.Enum.GetValues(typeof(EUserCategory)).OfType<EUserCategory>().ToList();
 
     public HomeUserListView()
     {

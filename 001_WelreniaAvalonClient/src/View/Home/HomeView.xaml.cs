@@ -1,15 +1,12 @@
 using System;
 using System.Reflection;
 using System.Windows;
+using System.Windows.Data;
 using System.Windows.Input;
-using Welrenia.Avalon.Client.Service.Service.Chat;
-using Welrenia.Avalon.Client.View.Flyout.Invite;
 using Welrenia.Avalon.Client.Extensions;
 using Welrenia.Avalon.Client.Util;
 using Welrenia.Avalon.Client.View.Chat;
 using Welrenia.Avalon.Client.View.Flyout;
-using Welrenia.Avalon.Client.View.Lobby;
-using Welrenia.Avalon.Common.DO.Chat;
 using log4net;
 using MahApps.Metro.Controls;
 

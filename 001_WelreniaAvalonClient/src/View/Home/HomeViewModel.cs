@@ -24,7 +24,6 @@ using RalvoZa.Controllers.Group;
 using Welrenia.Avalon.Client.ItemModel;
 using Welrenia.Avalon.Client.View.Flyout.Lobby;
 using Welrenia.Avalon.Client.View.Classes;
-using Welrenia.Avalon.Communication.DataObject.Cosmetics;
 using Welrenia.Avalon.Communication.DataObject.Interfaces;
 using Welrenia.Avalon.Client.View.Account;
 using DOL.Controllers;
@@ -34,17 +33,12 @@ using RalvoZa.Controllers.Game.Game;
 using RalvoZa.Controllers.Lobby;
 using RalvoZa.Controllers.Lobby.Lobby;
 using Welrenia.Avalon.Client.Config;
-using Welrenia.Avalon.Client.Datastore;
 using Welrenia.Avalon.Client.View.Arena;
-using Welrenia.Avalon.Communication.DataObject.AvalonTest;
 using Welrenia.Avalon.Communication.DataObject.DTO.AvalonTest;
 using Welrenia.Avalon.Communication.DataObject.DTO.Replay;
 using Welrenia.Avalon.Communication.DataObject.Web;
-using Welrenia.Avalon.Client.View.Homepage;
-using Welrenia.Avalon.Client.View.Modal;
 using System.Windows.Shell;
 using System.Windows.Controls;
-using Welrenia.Avalon.Client.View.Flyout.Chat;
 using Unity;
 
 namespace Welrenia.Avalon.Client.View.Home
@@ -109,7 +103,7 @@ namespace Welrenia.Avalon.Client.View.Home
         /// <summary>
         /// Computed once for the type and shared by every UserCategorySorter comparison.
         /// </summary>
-        private static readonly List<EUserConnectionStatus> ConnectionStatuses = Enum.GetValues(typeof(EUserConnectionStatus)).OfType<EUserConnectionStatus>().ToList();
+        private static readonly List<EUserConnectionStatus> ConnectionStatuses = System.Enum.GetValues(typeof(EUserConnectionStatus)).OfType<EUserConnectionStatus>().ToList();
 
         public HomeViewModel(ApplicationCommands applicationCommands, GameService gameService, SubscriptionService subscriptionService, LoginService loginService, GroupService groupService, ChatService chatService)
         {
@@ -132,7 +126,8 @@ namespace Welrenia.Avalon.Client.View.Home
                 // on a refresh.
                 FriendsViewSource.SortDescriptions.Add(new SortDescription(nameof(UserItemModel.UserCategory), ListSortDirection.Ascending));
                 FriendsViewSource.SortDescriptions.Add(new SortDescription(nameof(UserItemModel.IsMyGroupLeader), ListSortDirection.Descending));
-                FriendsViewSource.SortDescriptions.Add(new SortDescription(nameof(UserItemModel.LastLogin), ListSortDirection.Descending));
+                if (FriendListFilteringOptions?.IsOrderingByLastOnline ?? true)
+                    FriendsViewSource.SortDescriptions.Add(new SortDescription(nameof(UserItemModel.LastLogin), ListSortDirection.Descending));
                 FriendsViewSource.SortDescriptions.Add(new SortDescription(nameof(UserItemModel.Name), ListSortDirection.Ascending));
                 FriendsViewSource.GroupDescriptions.Add(new PropertyGroupDescription(nameof(UserItemModel.UserCategory)));
                 FriendsViewSource.LiveSortingProperties.Add(nameof(UserItemModel.UserCategory));
@@ -497,6 +492,7 @@ namespace Welrenia.Avalon.Client.View.Home
 
         public async Task CmdClearFilterTextCommand()
         {
+            FriendSearchFilterOptions.FilterText = string.Empty;
         }
 
         public DelegateCommand UpdateAvatarCommand => _updateAvatarCommand ?? (_updateAvatarCommand = new DelegateCommand(async () => await CmdUpdateAvatarCommand()));
@@ -1065,6 +1061,17 @@ namespace Welrenia.Avalon.Client.View.Home
 
         private void FriendListFilteringOptionsOnFriendListRefreshRequired(bool obj)
         {
+            // Ordering by last online keeps LastLogin as the third sort key; without it the rows
+            // of a category fall through to Name.
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                var lastLogin = new SortDescription(nameof(UserItemModel.LastLogin), ListSortDirection.Descending);
+                FriendsViewSource.SortDescriptions.Remove(lastLogin);
+                if (obj)
+                {
+                    FriendsViewSource.SortDescriptions.Insert(2, lastLogin);
+                }
+            });
         }
 
         public FriendListFilteringOptions FriendListFilteringOptions => ConfigManager.Instance.RuntimeSettings?.FriendListFilteringOptions;
@@ -1477,6 +1484,7 @@ namespace Welrenia.Avalon.Client.View.Home
 
         public async Task CmdStateBackward()
         {
+            await MainControlViewModel.CmdGoHistoryCommand();
         }
 
         /// <summary>
@@ -1498,6 +1506,7 @@ namespace Welrenia.Avalon.Client.View.Home
 
         public async Task CmdStateForward()
         {
+            await MainControlViewModel.CmdGoFutureCommand();
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using Welrenia.Avalon.Client.Common;
 using Welrenia.Avalon.Client.ItemModel;
 using Welrenia.Avalon.Client.View.Account;
 using RalvoZa.Controllers.Group;

@@ -7,18 +7,13 @@ using System.Text.Json.Serialization;
 using System.Threading.Tasks;
 using RalvoZa.Controllers.Group;
 using RalvoZa.Controllers.Lobby.Lobby;
-using RalvoZa.Controllers.User.User;
-using RalvoZa.Controllers.User.UserDetails;
-using RalvoZa.Controllers.Users.User;
 using Welrenia.Avalon.Client.Enum;
 using Welrenia.Avalon.Client.Extensions.TemplateSelector;
 using Welrenia.Avalon.Client.ItemModel;
-using Welrenia.Avalon.Client.Modals.UserInfo;
 using Welrenia.Avalon.Client.Services;
 using Welrenia.Avalon.Communication.Annotations;
 using Welrenia.Avalon.Communication.DataObject.DTO.Draft;
 using Welrenia.Avalon.Communication.DataObject.DTO.AvalonTest;
-using Welrenia.Avalon.Communication.DataObject.DTO.UserProfile;
 using Welrenia.Avalon.Communication.DataObject.Interfaces;
 using log4net;
 using Prism.Commands;
@@ -288,7 +283,7 @@ namespace Welrenia.Avalon.Client.View.Home
         /// work the same way.
         /// </summary>
         [Newtonsoft.Json.JsonIgnore, JsonIgnore]
-        public bool IsCcRole => (DraftRole & EDraftRole.Cc) != 0;
+        public bool IsCcRole => (DraftRole & EDraftRole.CrowdControl) != 0;
 
         /// <summary>
         ///     Destroy lobby is only visible to the lobby owner or an admin
@@ -296,7 +291,7 @@ namespace Welrenia.Avalon.Client.View.Home
         public bool IsDestroyLobbyVisible => IsLobbyOwner || IsAdmin;
 
         [Newtonsoft.Json.JsonIgnore, JsonIgnore]
-        public bool IsDpsRole => (DraftRole & EDraftRole.Dps) != 0;
+        public bool IsDpsRole => (DraftRole & EDraftRole.DPS) != 0;
 
         /// <summary>
         /// True only on my own row, and only with draft information that has a non-empty id and a

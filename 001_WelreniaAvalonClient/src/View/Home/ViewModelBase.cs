@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
+using Welrenia.Avalon.Communication.Annotations;
 
 namespace Welrenia.Avalon.Client.View.Home
 {

@@ -68,7 +68,7 @@ public class LobbyGameModeDataTemplateSelector : DataTemplateSelector
 /// <summary>
 ///     Interaction logic for LobbyFlyoutView.xaml
 /// </summary>
-public partial class LobbyFlyoutView : Flyout
+public partial class LobbyFlyoutView : MahApps.Metro.Controls.Flyout
 {
     public static readonly DependencyProperty CurrentLobbyProperty = DependencyProperty.Register(
         "CurrentLobby", typeof(LobbyItemModel), typeof(LobbyFlyoutView),

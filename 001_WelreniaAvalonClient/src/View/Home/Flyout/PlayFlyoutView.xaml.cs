@@ -25,6 +25,13 @@ namespace Welrenia.Avalon.Client.View.Home.Flyout
             
         }
 
+        private void ExpanderListView_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // The item position follows the enum order, the same mapping the view model uses when
+            // it selects the item.
+            this.Model.SelectedListIndex = (EPlayFlyoutSelectedIndex)this.ExpanderListView.SelectedIndex;
+        }
+
         private async void PlayFlyoutDropDownOnLoaded(object sender, RoutedEventArgs e)
         {
             // Loaded can fire while the element is hidden, so only a visible drop-down clears the

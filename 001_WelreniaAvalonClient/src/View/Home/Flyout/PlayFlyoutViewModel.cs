@@ -77,8 +77,8 @@ namespace Welrenia.Avalon.Client.View.Home.Flyout
                     return;
                 }
                 this._selectedListIndex = value;
-                // HandleChangedValue runs before PropertyChanged, so QueueSettings.IsRanked
-                // already matches the new index when listeners react.
+                // HandleChangedValue runs before PropertyChanged, so QueueSettings.IsRanked and
+                // IsUnranked already match the new index when listeners react.
                 this.HandleChangedValue(value);
                 this.OnPropertyChanged();
             }
@@ -128,6 +128,7 @@ namespace Welrenia.Avalon.Client.View.Home.Flyout
         private void HandleChangedValue(EPlayFlyoutSelectedIndex value)
         {
             this.GameService.QueueSettings.IsRanked = value == EPlayFlyoutSelectedIndex.Ranked;
+            this.GameService.QueueSettings.IsUnranked = value == EPlayFlyoutSelectedIndex.Unranked;
         }
         /// <summary>
         /// Custom is never playable, and Ranked and Unranked depend only on CanQueue. Setup needs
