@@ -25,11 +25,11 @@ namespace Welrenia.Avalon.Client.View.Home.Flyout
             
         }
 
-        private void ExpanderListView_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void ExpanderListViewItem_OnSelected(object sender, RoutedEventArgs e)
         {
-            // The item position follows the enum order, the same mapping the view model uses when
-            // it selects the item.
-            this.Model.SelectedListIndex = (EPlayFlyoutSelectedIndex)this.ExpanderListView.SelectedIndex;
+            // The items are their own containers and their position follows the enum order, the
+            // same mapping the view model uses when it selects the item.
+            this.Model.SelectedListIndex = (EPlayFlyoutSelectedIndex)this.ExpanderListView.Items.IndexOf(sender);
         }
 
         private async void PlayFlyoutDropDownOnLoaded(object sender, RoutedEventArgs e)
