@@ -51,7 +51,7 @@ public class HomeRulesTests
     {
         var loginService = (LoginService)RuntimeHelpers.GetUninitializedObject(typeof(LoginService));
 
-        var exception = Record.Exception(() => loginService.EditableName = name);
+        var exception = Record.Exception(() => { loginService.EditableName = name; });
 
         if (valid)
             Assert.Null(exception);
