@@ -12,7 +12,7 @@ using System.Windows.Interop;
 using Welrenia.Avalon.Client.Services;
 using Welrenia.Avalon.Client.Util;
 using Welrenia.Avalon.Client.View.Home;
-using ControlzEx;
+using Welrenia.Avalon.Communication.Annotations;
 using MahApps.Metro.Controls;
 
 namespace Welrenia.Avalon.Client.View.Airspace;

@@ -176,8 +176,8 @@ public class ChatRadioViewModel : INotifyPropertyChanged
         var gvw = GameViewModel.CurrentGameViewModel;
 
         // The callout's display name is what the server receives as RadioCommand.
-        var response = HttpUtil.Request<Lobby.SendChatRadioResponse>(LoginService.Instance.GetDefaultAuthClient(),
-            new Lobby.SendChatRadio { RadioCommand = select.Name }, null);
+        var response = HttpUtil.Request<RalvoZa.Controllers.Lobby.Lobby.SendChatRadioResponse>(LoginService.Instance.GetDefaultAuthClient(),
+            new RalvoZa.Controllers.Lobby.Lobby.SendChatRadio { RadioCommand = select.Name }, null);
 
         try
         {

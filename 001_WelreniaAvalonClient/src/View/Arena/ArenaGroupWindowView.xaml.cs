@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Welrenia.Avalon.Client.Config;
-using Welrenia.Avalon.Client.Model.Core;
 using Welrenia.Avalon.Client.Services;
 using RalvoZa.Controllers.Group;
 

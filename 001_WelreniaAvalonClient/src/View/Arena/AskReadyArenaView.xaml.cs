@@ -2,7 +2,7 @@ using Welrenia.Avalon.Client.Services;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using TaskThrottle = Welrenia.Avalon.Client.Services.TaskThrottle;
+using TaskThrottle = Welrenia.Avalon.Client.View.Arena.TaskThrottle;
 
 namespace Welrenia.Avalon.Client.View.Arena
 {
