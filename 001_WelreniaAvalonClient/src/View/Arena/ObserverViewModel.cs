@@ -14,13 +14,11 @@ using System.Windows.Documents;
 using System.Windows.Media.TextFormatting;
 using System.Windows.Threading;
 using Welrenia.Avalon.Client.Config;
-using Welrenia.Avalon.Client.CoreCode;
 using Welrenia.Avalon.Client.Util;
 using Welrenia.Avalon.Client.Services;
 using Welrenia.Avalon.Client.View.Game;
 using Welrenia.Avalon.Client.View.Home;
 using Welrenia.Avalon.Client.View.Observe;
-using Welrenia.Avalon.Common;
 using Welrenia.Avalon.Communication.DataObject.DTO.Draft;
 using Welrenia.Avalon.Communication.DataObject.Web;
 using RalvoZa.Controllers.Group;
@@ -44,7 +42,7 @@ namespace Welrenia.Avalon.Client.View.Arena
         /// Every enum value gets its own statistic row per player when the roster is refreshed.
         /// </summary>
         private readonly List<EVisibleArenaStatistics> _visibleArenaStatistics = 
-            Enum.GetValues(typeof(EVisibleArenaStatistics)).OfType<EVisibleArenaStatistics>().ToList();
+            System.Enum.GetValues(typeof(EVisibleArenaStatistics)).OfType<EVisibleArenaStatistics>().ToList();
         private ObserverView _view;
         private ObserverPopoutWindow _win;
         public ApplicationCommands ApplicationCommands { get; }
@@ -66,7 +64,7 @@ namespace Welrenia.Avalon.Client.View.Arena
         }
         public ObservableCollection<ObserverUserItemModel> BlueGroup { get; set; } = new ObservableCollection<ObserverUserItemModel>();
         private List<EAvalonValidClassBans> _classEnums;
-        public List<EAvalonValidClassBans> ClassEnums => _classEnums ?? (_classEnums = Enum.GetValues(typeof(EAvalonValidClassBans)).OfType<EAvalonValidClassBans>().ToList());
+        public List<EAvalonValidClassBans> ClassEnums => _classEnums ?? (_classEnums = System.Enum.GetValues(typeof(EAvalonValidClassBans)).OfType<EAvalonValidClassBans>().ToList());
         public GameService GameService { get; }
         private int _playerGroupWidth = 200;
 
