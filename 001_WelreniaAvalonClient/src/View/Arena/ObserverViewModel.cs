@@ -886,7 +886,7 @@ namespace Welrenia.Avalon.Client.View.Arena
                     cl,
                     new GetScoreboardsByMatchId
                     {
-                        MatchId = 11111
+                        MatchId = ScoreboardMatchId
                     });
 
                 if (ret != null)
