@@ -226,7 +226,8 @@ public class FloatingStatusUpdatesViewModel : INotifyPropertyChanged, IDisposabl
 
     private void SubscriptionServiceOnAbilityCooldown(AbilityCooldown obj)
     {
-        CooldownComplete = obj.TimeSinceExpirationMs;
+        // The hub sends the time left on the delay; the 100 ms tick counts it down.
+        DelayRemaining = obj.RemainingTime;
     }
 
     private float  _cooldownComplete = 0;
