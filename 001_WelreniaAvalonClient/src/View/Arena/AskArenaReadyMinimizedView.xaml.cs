@@ -2,7 +2,7 @@ using System.Windows.Controls;
 
 namespace Welrenia.Avalon.Client.View.Arena;
 
-public partial class AskArenaReadyMinimizedView : UserControl
+public partial class AskArenaReadyMinimizedView : UserControl, IMultiView
 {
     public AskArenaReadyMinimizedViewModel Model { get; }
 
