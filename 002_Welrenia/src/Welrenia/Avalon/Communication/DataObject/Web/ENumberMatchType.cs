@@ -1,11 +1,14 @@
 namespace Welrenia.Avalon.Communication.DataObject.Web;
 
 /// <summary>
-/// Values are implicit (0, 1, 2), so reordering members changes their meaning.
+/// Values are implicit (0 to 5), so reordering members changes their meaning.
 /// </summary>
 public enum ENumberMatchType
 {
     Equals,
     GreaterThanOrEqual,
     LessThanOrEqual,
+    Total,
+    Wins,
+    Losses,
 }
