@@ -6,7 +6,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Welrenia.Avalon.Client.View.Draft;
 using Welrenia.Avalon.Communication.DataObject.DTO.Draft;
-using Welrenia.Avalon.Communication.DataObject.DTO.User;
 
 namespace Welrenia.Avalon.Client.View.Classes
 {

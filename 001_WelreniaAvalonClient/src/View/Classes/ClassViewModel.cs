@@ -12,11 +12,10 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Welrenia.Avalon.Client.Annotations;
+using Welrenia.Avalon.Communication.Annotations;
 using Welrenia.Avalon.Client.Enum;
 using Welrenia.Avalon.Client.View.Draft;
 using Welrenia.Avalon.Client.View.Home;
-using Welrenia.Avalon.Client.View.Player;
 using Welrenia.Avalon.Communication.DataObject.DTO.Draft;
 using Welrenia.Avalon.Communication.DataObject.Web;
 using Prism.Commands;
@@ -216,7 +215,7 @@ public class ClassViewModel : INotifyPropertyChanged, IConnectedHomeView
         }
     }
     public CollectionViewSource ClassOverviewViewSource { get; set; } = new CollectionViewSource();
-    public ClassSearchFilterOptions ClassSearchFilterOptions { get; set; } = new ClassSearchFilterOptions();
+    public ProfileSearchFilterOptions ClassSearchFilterOptions { get; set; } = new ProfileSearchFilterOptions();
     /// <summary>
     /// Class data for the overview
     /// </summary>
