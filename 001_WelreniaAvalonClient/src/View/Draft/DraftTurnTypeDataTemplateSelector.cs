@@ -42,11 +42,11 @@ namespace Welrenia.Avalon.Client.View.Draft
                         return CoinTemplate;
                     case ETurnType.Ban:
                         return BanTemplate;
-                    case ETurnType.PlayerPick:
+                    case ETurnType.Player:
                         return PlayerPickTemplate;
                     case ETurnType.Realm:
                         return RealmTemplate;
-                    case ETurnType.Captain:
+                    case ETurnType.CaptainRollcall:
                         return CaptainTemplate;
                 }
             }

@@ -6,11 +6,8 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Threading;
-using Welrenia.Avalon.Client.Annotations;
-using Welrenia.Avalon.Client.Extensions.Converter;
-using Welrenia.Avalon.Client.Extensions.View;
+using Welrenia.Avalon.Communication.Annotations;
 using Welrenia.Avalon.Client.Services;
-using Welrenia.Avalon.Client.View.Alert;
 using Welrenia.Avalon.Client.View.Arena;
 using Welrenia.Avalon.Client.View.Character;
 using Welrenia.Avalon.Client.View.Dialog;
@@ -1356,7 +1353,7 @@ public class DraftViewModel : INotifyPropertyChanged, IDisposable
             {
                 var arenaPlayerModel = GroupService.Instance.Users.FirstOrDefault(o => o.UserId == guid);
 
-                RecentMatchHistoryConcurrentDictionary.TryAdd(guid, arenaPlayerModel);
+                RecentMatchHistoryConcurrentDictionary.TryAdd(guid, new DraftPlayerCompositeItemModel { UserId = guid });
 
                 UpdateSelected();
 

@@ -235,6 +235,11 @@ namespace Welrenia.Avalon.Client.View.Draft
 			{
 				await Application.Current.Dispatcher.Invoke(async () =>
 				{
+					IsRolling = true;
+					TickerTimespan = tickerTimespan;
+					TickerMovement = tickerMovement;
+					await Task.Delay(tickerTimespan);
+					IsRolling = false;
 				});
 			}
 			catch (Exception)
