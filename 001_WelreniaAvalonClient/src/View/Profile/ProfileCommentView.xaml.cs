@@ -8,7 +8,7 @@ namespace Welrenia.Avalon.Client.View.Profile
     /// <summary>
     /// Interaction logic for ProfileCommentView.xaml
     /// </summary>
-    public partial class ProfileCommentView : UserControl
+    public partial class ProfileCommentView : UserControl, IMultiView
     {
         #region DependencyProperty
         /// <summary>

@@ -21,7 +21,7 @@ namespace Welrenia.Avalon.Client.View.Profile
     public class ProfileCommentViewModelBindingProxy : TypedBindingProxy<ProfileCommentViewModel>
     {
     }
-    public class ProfileCommentViewModel : INotifyPropertyChanged
+    public class ProfileCommentViewModel : INotifyPropertyChanged, IMultiView
     {
         public ProfileCommentViewModel(LoginService loginService, ReplayService replayService)
         {
