@@ -1,0 +1,79 @@
+using System.Globalization;
+using ServiceStack;
+using Welrenia.Avalon.Client.Enum;
+using Welrenia.Avalon.Client.View;
+using Welrenia.Avalon.Client.View.Classes;
+using Welrenia.Avalon.Client.View.Draft;
+using Welrenia.Avalon.Client.View.Profile;
+using Welrenia.Avalon.Communication.DataObject.Web;
+using Xunit;
+
+namespace Welrenia.Tests.Draft;
+
+public class DraftProfileTests
+{
+    // J2: the ban list groups each class under its realm; Other has none.
+    [Fact]
+    public void BanListClassesGroupUnderTheirRealm()
+    {
+        Assert.Equal(ERealm.Hibernia, new ClassCompositeItemModel { Class = EAvalonValidClassBans.Bard }.Realm);
+        Assert.Equal(ERealm.Albion, new ClassCompositeItemModel { Class = EAvalonValidClassBans.Heretic }.Realm);
+        Assert.Equal(ERealm.None, new ClassCompositeItemModel { Class = EAvalonValidClassBans.Other }.Realm);
+    }
+
+    // J7: a drafted player's total win rate is wins over games.
+    [Fact]
+    public void DraftPlayerWinRateIsWinsOverGames()
+    {
+        var player = new DraftPlayerCompositeItemModel
+        {
+            ArenaPlayed = new ArenaPlayedInformation { TotalWins = 3, TotalGames = 4 }
+        };
+
+        Assert.Equal(0.75.ToString("P", CultureInfo.CurrentCulture), player.TotalWinPercentage);
+        Assert.Equal("", new DraftPlayerCompositeItemModel().TotalWinPercentage);
+    }
+
+    // L1: a class's win-rate figure, and the three Mauler ids shown under one name.
+    [Fact]
+    public void ClassWinRateFigureAndMaulerName()
+    {
+        var model = new ArenaClassInformationItemModel { ClassId = (int)EApiCharacterClass.MaulerAlb, Wins = 3, Losses = 1, TotalGames = 4 };
+
+        Assert.Equal(75d, model.WinPercentage);
+        Assert.Equal("Mauler", model.ClassString);
+        Assert.Equal(0d, new ArenaClassInformationItemModel { Wins = 0, TotalGames = 0 }.WinPercentage);
+    }
+
+    // L1: captain statistics give the set and game win rates.
+    [Fact]
+    public void CaptainWinRates()
+    {
+        var captain = new AvalonCaptainItemModel { SetVictorys = 3, SetLosses = 1, Wins = 1, Losses = 3 };
+
+        Assert.Equal(75d, captain.CaptainWinRate);
+        Assert.Equal(25d, captain.GameWinRate);
+    }
+
+    // L5: a comment can be posted only once a rating above zero is chosen.
+    [Fact]
+    public void CommentNeedsARatingAboveZero()
+    {
+        var comment = new ScoreboardCommentItemModel();
+        Assert.False(comment.IsAboveZero);
+
+        comment.Rating = 3;
+        Assert.True(comment.IsAboveZero);
+    }
+
+    // L6: an overview row keeps the server's figures and maps its class name onto the ban list's class.
+    [Fact]
+    public void OverviewRowMapsToBanListClass()
+    {
+        var row = new ClassOverviewItem { Class = "Bard", WinRate = 52.5, TotalGames = 40 }.ConvertTo<ClassOverviewItemModel>();
+
+        Assert.Equal(52.5, row.WinRate);
+        Assert.Equal(40, row.TotalGames);
+        Assert.Equal(EAvalonValidClassBans.Bard, (EAvalonValidClassBans)(byte)row.EnumClass);
+    }
+}
