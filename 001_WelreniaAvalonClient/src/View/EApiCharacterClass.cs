@@ -2,25 +2,37 @@ namespace Welrenia.Avalon.Client.View;
 
 /// <summary>
 /// Class ids as the statistics API sends them (ArenaClassInformation.ClassId), in the game's
-/// numbering, which EAvalonValidClassBans shares. The Mauler has one id per realm.
+/// numbering, which EAvalonValidClassBans and Enum.ECharacterClass share. The Mauler has one id
+/// per realm; the Hibernian one is named plain Mauler.
 /// </summary>
 public enum EApiCharacterClass
 {
     Unknown = 0,
     Paladin = 1,
     Armsman = 2,
+    Scout = 3,
     Minstrel = 4,
     Theurgist = 5,
     Cleric = 6,
     Wizard = 7,
     Sorcerer = 8,
+    Infiltrator = 9,
     Friar = 10,
     Mercenary = 11,
+    Necromancer = 12,
     Cabalist = 13,
+    Fighter = 14,
+    Elementalist = 15,
+    Acolyte = 16,
+    AlbionRogue = 17,
+    Mage = 18,
     Reaver = 19,
+    Disciple = 20,
     Thane = 21,
     Warrior = 22,
+    Shadowblade = 23,
     Skald = 24,
+    Hunter = 25,
     Healer = 26,
     Spiritmaster = 27,
     Shaman = 28,
@@ -30,6 +42,10 @@ public enum EApiCharacterClass
     Savage = 32,
     Heretic = 33,
     Valkyrie = 34,
+    Viking = 35,
+    Mystic = 36,
+    Seer = 37,
+    MidgardRogue = 38,
     Bainshee = 39,
     Eldritch = 40,
     Enchanter = 41,
@@ -40,9 +56,17 @@ public enum EApiCharacterClass
     Warden = 46,
     Druid = 47,
     Bard = 48,
+    Nightshade = 49,
+    Ranger = 50,
+    Magician = 51,
+    Guardian = 52,
+    Naturalist = 53,
+    Stalker = 54,
     Animist = 55,
     Valewalker = 56,
+    Forester = 57,
     Vampiir = 58,
+    Warlock = 59,
     MaulerAlb = 60,
     MaulerMid = 61,
     Mauler = 62
