@@ -49,6 +49,9 @@ public partial class ProfileView : UserControl
         // DataContext. Before that call, Model would be null and the next line would throw.
         Model = DataContext as ProfileViewModel;
         Model.View = this;
+        // The profile shown follows MainControlViewModel.SelectedProfileUser (LoadProfile, ViewLastGameSummary).
+        SetBinding(SelectedUserProperty, new System.Windows.Data.Binding(nameof(MainControlViewModel.SelectedProfileUser))
+            { Source = MainControlViewModel.CurrentMainControlViewModel, Mode = System.Windows.Data.BindingMode.TwoWay });
     }
 
     public ProfileViewModel Model { get; }
