@@ -191,6 +191,13 @@ namespace Welrenia.Avalon.Client.View.About
                 listView.ItemContainerGenerator.StatusChanged += ItemContainerGeneratorOnStatusChanged;
             }
 
+            // Each section points back at its topic, which scroll tracking selects.
+            foreach (var treeViewItem in GetAllTree())
+            {
+                if (treeViewItem.Tag is FrameworkElement section)
+                    section.Tag = treeViewItem;
+            }
+
             // Get the parent elements
             var items = TreeView.Items.OfType<TreeViewItem>().Select(o => o.Tag as FrameworkElement).ToList();
 
@@ -237,6 +244,8 @@ namespace Welrenia.Avalon.Client.View.About
             // A selection made by scroll tracking must not scroll the list again.
             if (Model.IsScrollChanging)
                 return;
+
+            Model.SelectedTreeItem = routedPropertyChangedEventArgs.NewValue;
 
             ThreadUtil.InvokeIfNecessary(async () =>
             {

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Welrenia.Avalon.Client.Config;
-using Welrenia.Avalon.Client.ViewModel.Character;
 using Application = System.Windows.Application;
 using DataGrid = System.Windows.Controls.DataGrid;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;

@@ -113,6 +113,7 @@ public class EditEquipmentViewModel : INotifyPropertyChanged, IDisposable
 	private bool _loadingPreset;
 	private DelegateCommand<object>? _checkAllCommand;
 	private DelegateCommand? _closeEditCommand;
+	private CollectionViewSource? _colorCollectionViewSource;
 
 	private EquipmentLoadoutItemModel? _currentLoadout;
 	private DelegateCommand? _deletePresetCommand;
@@ -169,7 +170,16 @@ public class EditEquipmentViewModel : INotifyPropertyChanged, IDisposable
 
 	public DelegateCommand CloseEditCommand => _closeEditCommand ??= new(async () => await CmdCloseEditCommand());
 
-	public CollectionViewSource? ColorCollectionViewSource { get; set; }
+	public CollectionViewSource? ColorCollectionViewSource
+	{
+		get => _colorCollectionViewSource;
+		set
+		{
+			if (Equals(value, _colorCollectionViewSource)) return;
+			_colorCollectionViewSource = value;
+			OnPropertyChanged();
+		}
+	}
 
 	public ConfigSettings ConfigSettings => ConfigManager.Instance.ConfigSettings;
 
@@ -532,7 +542,7 @@ public class EditEquipmentViewModel : INotifyPropertyChanged, IDisposable
 				// immediate submit. The single submit below then sends all items at once.
 				_loadingPreset = true;
 				// Create loadout to test changes against
-				var existingLoadout = OriginalLoadout.CreateCopy();
+				var existingLoadout = OriginalLoadout.Clone();
 				foreach (var presetItem in preset.Equipment)
 				{
 					var existingItem =

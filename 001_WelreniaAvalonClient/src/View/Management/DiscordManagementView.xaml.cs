@@ -14,7 +14,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Welrenia.Avalon.Communication.Utility.Util;
 using Application = System.Windows.Application;
 using ListBox = System.Windows.Controls.ListBox;
 

@@ -9,13 +9,11 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
-using Welrenia.Avalon.Client.Annotations;
-using Welrenia.Avalon.Client.Common;
+using Welrenia.Avalon.Communication.Annotations;
 using Welrenia.Avalon.Client.Services;
 using Welrenia.Avalon.Client.View.Home;
 using Welrenia.Avalon.Communication.DataObject.DTO.Draft;
 using MahApps.Metro.IconPacks;
-using NDesk.Options;
 using Prism.Commands;
 using ServiceStack;
 

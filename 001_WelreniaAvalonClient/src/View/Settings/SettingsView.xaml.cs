@@ -76,5 +76,12 @@ public partial class SettingsView : UserControl, IActiveAware, INotifyPropertyCh
             Model.OnVisible();
     }
 
+    private void LinkAccountPasswordBox_OnPasswordChanged(object sender, RoutedEventArgs e)
+    {
+        // A PasswordBox cannot be bound, so the typed password is copied into the account to link.
+        if (sender is PasswordBox passwordBox)
+            Model.GameService.GameLoginSettings.DefaultCreateAccount.Password = passwordBox.Password;
+    }
+
     #endregion
 }
