@@ -162,6 +162,7 @@ namespace Welrenia.Avalon.Client.View.About
                             // scroll.
                             Model.IsScrollChanging = true;
                             Model.SelectedTreeItem = tagItem;
+                            tagItem.IsSelected = true;
                             Model.IsScrollChanging = false;
                         }
                     }

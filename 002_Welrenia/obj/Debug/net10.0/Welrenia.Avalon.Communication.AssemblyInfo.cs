@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("Welrenia.Avalon.Communication")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+e8e3a894943d15bf9462ad6891ad87b2078fb3f3")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+ccb26271f2f4fbea742d8cb765d6c97e56fa7278")]
 [assembly: System.Reflection.AssemblyProductAttribute("Welrenia.Avalon.Communication")]
 [assembly: System.Reflection.AssemblyTitleAttribute("Welrenia.Avalon.Communication")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
