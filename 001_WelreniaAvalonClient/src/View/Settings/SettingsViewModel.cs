@@ -28,11 +28,10 @@ public class SettingsViewModel : INotifyPropertyChanged
     private int _settingsSelectedIndex;
     private SettingsView _view;
 
-    public SettingsViewModel(LoginService loginService, GameService gameService, ApplicationCommands applicationCommands)
+    public SettingsViewModel(LoginService loginService, GameService gameService)
     {
         LoginService = loginService;
         GameService = gameService;
-        ApplicationCommands = applicationCommands;
         CurrentSettingsViewModel = this;
     }
 
@@ -40,8 +39,6 @@ public class SettingsViewModel : INotifyPropertyChanged
     /// The instance the settings view uses, for callers outside it that save a changed setting.
     /// </summary>
     public static SettingsViewModel CurrentSettingsViewModel { get; private set; }
-
-    public ApplicationCommands ApplicationCommands { get; }
 
     public GameService GameService { get; }
 
