@@ -192,9 +192,11 @@ namespace Welrenia.Avalon.Client.View.About
                 listView.ItemContainerGenerator.StatusChanged += ItemContainerGeneratorOnStatusChanged;
             }
 
-            // Each section points back at its topic, which scroll tracking selects.
+            // Each topic gets the section keyed by its name, and the section points back at its
+            // topic, which scroll tracking selects.
             foreach (var treeViewItem in GetAllTree())
             {
+                treeViewItem.Tag ??= TryFindResource(treeViewItem.Name + "Section");
                 if (treeViewItem.Tag is FrameworkElement section)
                     section.Tag = treeViewItem;
             }
