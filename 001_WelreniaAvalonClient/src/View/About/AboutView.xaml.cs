@@ -162,6 +162,7 @@ namespace Welrenia.Avalon.Client.View.About
                             // scroll.
                             Model.IsScrollChanging = true;
                             Model.SelectedTreeItem = tagItem;
+                            tagItem.IsSelected = true;
                             Model.IsScrollChanging = false;
                         }
                     }
@@ -189,6 +190,15 @@ namespace Welrenia.Avalon.Client.View.About
 
                 _scrollViewer.ScrollChanged += ScrollViewerOnScrollChanged;
                 listView.ItemContainerGenerator.StatusChanged += ItemContainerGeneratorOnStatusChanged;
+            }
+
+            // Each topic gets the section keyed by its name, and the section points back at its
+            // topic, which scroll tracking selects.
+            foreach (var treeViewItem in GetAllTree())
+            {
+                treeViewItem.Tag ??= TryFindResource(treeViewItem.Name + "Section");
+                if (treeViewItem.Tag is FrameworkElement section)
+                    section.Tag = treeViewItem;
             }
 
             // Get the parent elements
@@ -237,6 +247,8 @@ namespace Welrenia.Avalon.Client.View.About
             // A selection made by scroll tracking must not scroll the list again.
             if (Model.IsScrollChanging)
                 return;
+
+            Model.SelectedTreeItem = routedPropertyChangedEventArgs.NewValue;
 
             ThreadUtil.InvokeIfNecessary(async () =>
             {
