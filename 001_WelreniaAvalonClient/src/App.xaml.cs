@@ -245,16 +245,16 @@ public partial class App : PrismApplication
 
             if (!(view is IMultiView))
             {
-                UnityContainer.RegisterInstance((object)view);
+                UnityContainer.RegisterInstance(val, view);
             }
 
-            if (!((object)viewModelType is IMultiView))
+            if (!typeof(IMultiView).IsAssignableFrom(viewModelType))
             {
                 SingletonLifetimeManager lifetimeManager2 = new SingletonLifetimeManager();
                 UnityContainer.RegisterType(viewModelType, lifetimeManager2);
             }
 
-            if (!((object)viewModelType is IMultiView))
+            if (!typeof(IMultiView).IsAssignableFrom(viewModelType))
             {
                 UnityContainer.RegisterInstance(viewModelType);
             }

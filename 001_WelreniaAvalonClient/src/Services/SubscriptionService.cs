@@ -245,9 +245,10 @@ namespace Welrenia.Avalon.Client.Services
             ObserverArenaStatusChanged?.Invoke(obj);
         }
 
-        private void OnLinkedAccountUpdate(ListLinkedAccountsUpdate obj)
+        private async void OnLinkedAccountUpdate(ListLinkedAccountsUpdate obj)
         {
-            
+            // The update carries nothing: it says the linked accounts changed, so they are fetched again.
+            await GameService.GameLoginSettings.CmdRefreshAccountsCommand(false);
         }
 
         private void OnLobbyStatusUpdates(LobbyStatusUpdates obj)
