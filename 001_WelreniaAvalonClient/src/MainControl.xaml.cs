@@ -183,7 +183,8 @@ namespace Welrenia.Avalon.Client
 
         private void MainButton_OnClick(object sender, RoutedEventArgs e)
         {
-
+            // The play button opens and closes the play flyout.
+            Model.GameService.IsPlayButtonExpanded = !Model.GameService.IsPlayButtonExpanded;
         }
 
         private void UIElement_OnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
