@@ -27,9 +27,10 @@ namespace Welrenia.Avalon.Client.View.Arena
 
     public class PlayerSummaryViewModel : INotifyPropertyChanged
     {
-        public PlayerSummaryViewModel(Services.GameService gameService)
+        public PlayerSummaryViewModel(Services.GameService gameService, Services.PlayerOverlayInformationService playerOverlayInformationService)
         {
             _gameService = gameService;
+            PlayerOverlayInformationService = playerOverlayInformationService;
         }
         
         private Services.GameService _gameService;
@@ -45,6 +46,10 @@ namespace Welrenia.Avalon.Client.View.Arena
             }
         }
 
+        /// <summary>
+        /// Health, power, endurance and the target, read from the game's memory.
+        /// </summary>
+        public Services.PlayerOverlayInformationService PlayerOverlayInformationService { get; }
 
 
 
