@@ -10,6 +10,7 @@ using Welrenia.Avalon.Client.View;
 using Welrenia.Avalon.Client.View.Draft;
 using Welrenia.Avalon.Client.View.Game;
 using Welrenia.Avalon.Client.View.Home;
+using Welrenia.Avalon.Client.View.Settings;
 using Welrenia.Avalon.Client.View.Web;
 using Welrenia.Avalon.Communication;
 using Unity;
@@ -887,6 +888,10 @@ namespace Welrenia.Avalon.Client
           }
           case EMainWindowAction.MSettings:
             GameService.GameLoginSettings.IsLoginSettingsOpen = true;
+            // The game login settings sit in the first tab of the settings view.
+            await ApplicationCommands.CmdOpenSettingsCommand();
+            if (View?.SettingsHamburgerItem.Tag is SettingsView settingsView)
+              settingsView.Model.SettingsSelectedIndex = 0;
             break;
           default:
             throw new ArgumentOutOfRangeException();
