@@ -24,9 +24,10 @@ namespace Welrenia.Avalon.Client.View.Chat;
 
 /// <summary>
 /// Backs the chat input. It handles whisper targets picked from the filtered online-user list,
-/// @-mention completion, channel selection and clickable chat actions.
+/// @-mention completion, channel selection and clickable chat actions. The home and draft chat
+/// views each get their own instance (IMultiView), since each holds its own text box and view.
 /// </summary>
-public class ChatViewModel : INotifyPropertyChanged
+public class ChatViewModel : INotifyPropertyChanged, IMultiView
 {
 #region Private Fields
 
