@@ -39,6 +39,16 @@ public class HomeRulesTests
         Assert.Equal(EUserCategory.Grouped, user.UserCategory);
     }
 
+    // D2: the "Last online" text names only the largest elapsed unit; a few seconds is "just now".
+    [Fact]
+    public void LastOnline_NamesTheLargestUnit()
+    {
+        Assert.Equal("1y ago", TimeSpan.FromDays(400).PeriodOfTimeOutput());
+        Assert.Equal("1mo ago", TimeSpan.FromDays(45).PeriodOfTimeOutput());
+        Assert.Equal("3h ago", new TimeSpan(3, 20, 0).PeriodOfTimeOutput());
+        Assert.Equal("just now", TimeSpan.FromSeconds(4).PeriodOfTimeOutput());
+    }
+
     // D5: the editable name must start upper-case and hold 3-18 letters.
     [Theory]
     [InlineData("Abc", true)]
