@@ -1421,7 +1421,10 @@ namespace Welrenia.Avalon.Client.View.Home
                     message.MessageType == EChatMessageType.CHAT_COMMAND ||
                     message.MessageType == EChatMessageType.INVITE ||
                     message.MessageType == EChatMessageType.JOIN ||
-                    message.MessageType == EChatMessageType.EMOJI)
+                    message.MessageType == EChatMessageType.EMOJI ||
+                    // A system line, such as a declined group ready check, carries no channel, so
+                    // it shows in every channel instead of being dropped.
+                    message.MessageType == EChatMessageType.System)
                 {
                     var currentChannel = ChatService.ChatChannels.FirstOrDefault(o => o.ChannelId == message.ChannelId);
 
