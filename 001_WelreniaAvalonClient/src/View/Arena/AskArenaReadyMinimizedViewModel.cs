@@ -20,9 +20,9 @@ namespace Welrenia.Avalon.Client.View.Arena
     /// <summary>
     /// Backs the minimized arena ready check. Its timer ticks every 300 ms on the dispatcher of the
     /// thread that constructs it, so it must be created on the UI thread for ticks to update
-    /// bindings.
+    /// bindings. IMultiView: each ready check's view gets its own model and countdown.
     /// </summary>
-    public class AskArenaReadyMinimizedViewModel : INotifyPropertyChanged
+    public class AskArenaReadyMinimizedViewModel : INotifyPropertyChanged, IMultiView
     {
         private readonly ILog _log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private readonly DispatcherTimer _dispatcherTimer; // Dispatcher-based timer

@@ -23,9 +23,10 @@ namespace Welrenia.Avalon.Client.View.Arena;
 
 /// <summary>
 /// Backs the ready-check dialog. A 300 ms timer counts down toward Expires and closes the dialog
-/// once time runs out or every member of both groups is ready.
+/// once time runs out or every member of both groups is ready. IMultiView: each ready check's
+/// view gets its own model, so the stopped timer of an earlier check is not reused.
 /// </summary>
-public class AskReadyArenaViewModel : INotifyPropertyChanged {
+public class AskReadyArenaViewModel : INotifyPropertyChanged, IMultiView {
     private readonly ILog _log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
     private readonly DispatcherTimer _dispatcherTimer;
     private readonly LoginService _loginService;
