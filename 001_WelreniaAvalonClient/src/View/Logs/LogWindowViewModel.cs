@@ -18,9 +18,11 @@ namespace Welrenia.Avalon.Client.View.Logs
 {
     /// <summary>
     /// Drives the three log grids. Web and socket entries are refreshed at most once per timer
-    /// tick, and the local file is tailed on a background task.
+    /// tick, and the local file is tailed on a background task. IMultiView: each LogWindow gets its
+    /// own model, so a reopened window turns request logging on again after the closed one's
+    /// Dispose turned it off.
     /// </summary>
-    public class LogWindowViewModel : INotifyPropertyChanged, IDisposable
+    public class LogWindowViewModel : INotifyPropertyChanged, IDisposable, IMultiView
     {
         private readonly ILog _log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private CancellationTokenSource _readingLocalLogCancellationTokenSource;
