@@ -596,8 +596,8 @@ namespace Welrenia.Avalon.Client
                                         CurrentModalDialogView = modalDialogView;
                                         // Inside an arena, notices without IsBypassArenaDialog are
                                         // not raised as an overlay. They are selected,
-                                        // HasPendingDialogs is set, and this call waits for an
-                                        // answer before continuing.
+                                        // HasPendingDialogs is set, and this call waits until
+                                        // the user is out of the arena before showing them.
                                         if (LoginService.Instance.MyUser.InArena == true && !item.IsBypassArenaDialog)
                                         {
                                             LoginService.Instance.HasPendingDialogs = true;
@@ -608,10 +608,12 @@ namespace Welrenia.Avalon.Client
                                                 await Task.Run(async () =>
                                                 {
                                                     // Runs on a thread-pool thread and checks once per
-                                                    // second. It keeps waiting while the view, the
-                                                    // selection or its DialogResult is null, and only
-                                                    // then brings the main window forward.
-                                                    while (modalDialogView == null || modalDialogView.Model.SelectedDialog == null || modalDialogView.Model.SelectedDialog.DialogResult == null)
+                                                    // second. It keeps waiting while the notice is
+                                                    // deferred (GroupService clears HasPendingDialogs
+                                                    // once the user is out of the arena) and the view,
+                                                    // the selection or its DialogResult is null, and
+                                                    // then brings the main window forward to show it.
+                                                    while (LoginService.Instance.HasPendingDialogs && (modalDialogView == null || modalDialogView.Model.SelectedDialog == null || modalDialogView.Model.SelectedDialog.DialogResult == null))
                                                     {
                                                         await Task.Delay(1000);
                                                     }
