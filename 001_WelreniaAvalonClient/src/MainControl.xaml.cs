@@ -285,6 +285,21 @@ namespace Welrenia.Avalon.Client
 
         }
 
+        /// <summary>
+        /// The main screen is shown in the airspace window, whose key presses never reach the main
+        /// window. Unhandled ones are raised on the main window, so its shortcuts
+        /// (MainWindow_OnKeyDown) still apply.
+        /// </summary>
+        private void AirspaceContent_OnKeyDown(object sender, KeyEventArgs e)
+        {
+            var eventArgs = new KeyEventArgs(e.KeyboardDevice, e.InputSource, e.Timestamp, e.Key)
+            {
+                RoutedEvent = Keyboard.KeyDownEvent
+            };
+            MainWindow?.RaiseEvent(eventArgs);
+            e.Handled = eventArgs.Handled;
+        }
+
         private void MainControl_OnLoaded(object sender, RoutedEventArgs e)
         {
             if (this.IsVisible)
