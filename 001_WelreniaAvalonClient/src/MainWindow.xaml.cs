@@ -533,9 +533,15 @@ namespace Welrenia.Avalon.Client
 
         public MainWindow View { get; set; }
 
+        /// <summary>
+        /// Called when the per-login window is released; the game service outlives it, so its
+        /// events are let go as well.
+        /// </summary>
         public void Dispose()
         {
             _findingMatchTimer?.Stop();
+            GameService.NotificationChanged -= NotificationChanged;
+            GameService.IsQueuedChanged -= IsQueuedChanged;
         }
 
         public async Task CmdHidePlayButtonCommand()
