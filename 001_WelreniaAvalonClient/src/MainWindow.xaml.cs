@@ -129,12 +129,15 @@ namespace Welrenia.Avalon.Client
         public MainWindowViewModel Model { get; }
 
         /// <summary>
-        /// Called at logout, when this per-login window is released: stops the view models' timers.
+        /// Called at logout, when this per-login window is released: stops the view models' timers,
+        /// and the home view model lets go of the services' chat and channel events, which the next
+        /// login's home view model handles.
         /// </summary>
         public void Dispose()
         {
             Model?.Dispose();
             MainControl?.Model?.Dispose();
+            MainControl?.HomeView?.Model?.Dispose();
         }
 
         /// <summary>
