@@ -458,12 +458,16 @@ namespace Welrenia.Avalon.Client.Services
 
         private void GameServiceOnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Only focus changes are forwarded, since IsArenaOverlayVisible is the only property
-            // here that reads IsGameViewFocused.
+            // Focus changes are forwarded, since IsArenaOverlayVisible is the only property here
+            // that reads IsGameViewFocused; and the game opening or closing, which
+            // IsReconnectVisible reads.
             if (e.PropertyName == nameof(GameService.IsGameViewFocused))
             {
                 OnPropertyChanged(nameof(IsArenaOverlayVisible));
             }
+
+            if (e.PropertyName == nameof(GameService.IsGameOpen))
+                OnPropertyChanged(nameof(IsReconnectVisible));
         }
 
         #region HTTP Requests
