@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using Welrenia.Avalon.Client.Enum;
 using Welrenia.Avalon.Client.View.Home;
 using Welrenia.Avalon.Communication.DataObject.DTO.Draft;
 using Welrenia.Avalon.Communication.DataObject.Web;
@@ -15,8 +16,8 @@ public class ArenaClassInformationItemModel : ArenaClassInformation, INotifyProp
         {
             // All three Mauler variants show as a single "Mauler" label. Every other class uses
             // its enum name.
-            if (ResolvedClass == EApiCharacterClass.Mauler || ResolvedClass == EApiCharacterClass.MaulerAlb ||
-                ResolvedClass == EApiCharacterClass.MaulerMid)
+            if (ResolvedClass == ECharacterClass.MaulerHib || ResolvedClass == ECharacterClass.MaulerAlb ||
+                ResolvedClass == ECharacterClass.MaulerMid)
                 return "Mauler";
 
             return ResolvedClass.ToString();
@@ -26,7 +27,7 @@ public class ArenaClassInformationItemModel : ArenaClassInformation, INotifyProp
     /// <summary>
     /// ClassId is cast without a check. An id with no enum member displays as its number.
     /// </summary>
-    public EApiCharacterClass ResolvedClass => (EApiCharacterClass) ClassId;
+    public ECharacterClass ResolvedClass => (ECharacterClass) ClassId;
     /// <summary>
     /// Same formula as WinrateConverter. Zero wins gives 0 without dividing.
     /// </summary>

@@ -38,7 +38,7 @@ public class DraftProfileTests
     [Fact]
     public void ClassWinRateFigureAndMaulerName()
     {
-        var model = new ArenaClassInformationItemModel { ClassId = (int)EApiCharacterClass.MaulerAlb, Wins = 3, Losses = 1, TotalGames = 4 };
+        var model = new ArenaClassInformationItemModel { ClassId = (int)ECharacterClass.MaulerAlb, Wins = 3, Losses = 1, TotalGames = 4 };
 
         Assert.Equal(75d, model.WinPercentage);
         Assert.Equal("Mauler", model.ClassString);

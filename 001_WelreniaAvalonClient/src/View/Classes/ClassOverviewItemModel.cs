@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using Welrenia.Avalon.Client.Enum;
 using Welrenia.Avalon.Communication.DataObject.Web;
 
 namespace Welrenia.Avalon.Client.View.Classes;
@@ -22,8 +23,8 @@ public class ClassOverviewItemModel : ClassOverviewItem, INotifyPropertyChanged
     /// <summary>
     /// The class looked up by its name. A name with no enum member gives Unknown.
     /// </summary>
-    public EApiCharacterClass EnumClass =>
-        System.Enum.TryParse(Class, true, out EApiCharacterClass result) ? result : EApiCharacterClass.Unknown;
+    public ECharacterClass EnumClass =>
+        System.Enum.TryParse(Class, true, out ECharacterClass result) ? result : ECharacterClass.Unknown;
 
     public bool IsBestCc
     {
