@@ -288,11 +288,13 @@ public partial class AirspaceWindow : MetroWindow, INotifyPropertyChanged
     }
 
     /// <summary>
-    /// Every close request is cancelled. After 5 seconds the close is retried on the dispatcher,
-    /// but only if the owner has closed meanwhile and cleared _isAttached.
+    /// A close request is cancelled while the overlay is attached. After 5 seconds the close is
+    /// retried on the dispatcher, and goes through if the owner has closed meanwhile and cleared
+    /// _isAttached.
     /// </summary>
     private void OnClosing(object sender, CancelEventArgs e)
     {
+        if (!_isAttached) return;
         e.Cancel = true;
         Task.Run(async () =>
         {
