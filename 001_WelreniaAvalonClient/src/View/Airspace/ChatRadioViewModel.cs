@@ -167,6 +167,15 @@ public class ChatRadioViewModel : INotifyPropertyChanged
         return false;
     }
 
+    /// <summary>
+    /// The position of the current node's child whose label is the given key, e.g. "G" for the
+    /// third; -1 when no child has that label.
+    /// </summary>
+    public int FindCategoryOption(string index)
+    {
+        return SelectedCategory?.Children?.FindIndex(c => c.Index == index) ?? -1;
+    }
+
     private async void Submit(ChatRadioCategory select)
     {
         // Selections made while the menu is closing are ignored.

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Gma.System.MouseKeyHook;
 using MahApps.Metro.Controls;
 using Microsoft.Web.WebView2.Core;
+using Welrenia.Avalon.Client.Config;
 using Welrenia.Avalon.Client.Services;
 using Welrenia.Avalon.Client.View.Airspace;
 using Welrenia.Avalon.Client.View.Game;
@@ -39,6 +40,11 @@ public partial class LoginWindow : MetroWindow
         Loaded += OnLoaded;
 
         Model.GameService.GameFocused += GameServiceOnGameFocused;
+
+        // Input that goes to the embedded game never reaches WPF, so it is read by a global hook.
+        m_GlobalHook = Hook.GlobalEvents();
+        m_GlobalHook.MouseDownExt += GlobalHookMouseDownExt;
+        m_GlobalHook.KeyDown += GlobalHookKeyDown;
     }
 
 
@@ -126,28 +132,85 @@ public partial class LoginWindow : MetroWindow
     {
         try
         {
-            // Each view model is resolved only once it is registered, and stays null until then.
-            if (_mainWindowViewModel == null)
-                if (App.UnityContainer.IsRegistered<MainWindowViewModel>())
-                    _mainWindowViewModel = App.UnityContainer.Resolve<MainWindowViewModel>();
-
-            if (_game == null)
-                if (App.UnityContainer.IsRegistered<GameViewModel>())
-                    _game = App.UnityContainer.Resolve<GameViewModel>();
-
-            if (_mainControlViewModel == null)
-                if (App.UnityContainer.IsRegistered<MainControlViewModel>())
-                    _mainControlViewModel = App.UnityContainer.Resolve<MainControlViewModel>();
+            ResolveViewModels();
 
             if (_mainControlViewModel is { IsGameView: true })
                 if (_game != null)
                 {
                     var isActive = LoginService.Instance.GameService.IsActive;
+                    // The middle button over the game opens the chat radio, or closes it at its root.
+                    if (isActive && e.Button == System.Windows.Forms.MouseButtons.Middle && LoginService.Instance.GameService.IsGameFocused
+                        && ConfigManager.Instance.RuntimeSettings.RuntimeOverlaySettings.IsGameRadioEnabled)
+                    {
+                        if (_game.IsChatRadioActive) _chatRadioViewModel?.Close();
+                        else _game.IsChatRadioActive = true;
+                    }
                 }
         }
         catch (Exception exception)
         {
         }
+    }
+
+    /// <summary>
+    /// Keys typed into the game: Enter opens the in-game chat and "/" opens it with a slash. While
+    /// the chat radio is open, its labels R T G B Z X C V pick options and Escape closes it. The
+    /// keys used here are kept from the game; keys in the WPF game view go to its own handler.
+    /// </summary>
+    private void GlobalHookKeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
+    {
+        try
+        {
+            ResolveViewModels();
+
+            if (_mainControlViewModel is not { IsGameView: true } || _game == null || !LoginService.Instance.GameService.IsGameFocused)
+                return;
+
+            if (_game.IsChatRadioActive && _chatRadioViewModel != null)
+            {
+                var option = _chatRadioViewModel.FindCategoryOption(e.KeyCode.ToString());
+                if (option >= 0)
+                {
+                    e.Handled = true;
+                    Dispatcher.InvokeAsync(() => _chatRadioViewModel.SelectCategoryOption(option));
+                }
+                else if (e.KeyData == System.Windows.Forms.Keys.Escape)
+                {
+                    e.Handled = true;
+                    _chatRadioViewModel.Close();
+                }
+                return;
+            }
+
+            var isSlash = e.KeyData is System.Windows.Forms.Keys.OemQuestion or System.Windows.Forms.Keys.Divide;
+            if (isSlash || e.KeyData == System.Windows.Forms.Keys.Enter)
+            {
+                // The hook must return quickly, so the focus moves after it.
+                e.Handled = true;
+                Dispatcher.InvokeAsync(() => _game.FocusInGameChat(isSlash));
+            }
+        }
+        catch (Exception exception)
+        {
+        }
+    }
+
+    private void ResolveViewModels()
+    {
+        // Each view model is resolved only once it is registered, and stays null until then.
+        if (_mainWindowViewModel == null)
+            if (App.UnityContainer.IsRegistered<MainWindowViewModel>())
+                _mainWindowViewModel = App.UnityContainer.Resolve<MainWindowViewModel>();
+
+        if (_game == null)
+            if (App.UnityContainer.IsRegistered<GameViewModel>())
+                _game = App.UnityContainer.Resolve<GameViewModel>();
+
+        if (_mainControlViewModel == null)
+            if (App.UnityContainer.IsRegistered<MainControlViewModel>())
+                _mainControlViewModel = App.UnityContainer.Resolve<MainControlViewModel>();
+
+        _chatRadioViewModel ??= _game?.View?.ChatRadio.Model;
     }
 
     private void UIElement_OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -158,6 +221,7 @@ public partial class LoginWindow : MetroWindow
     private void LoginWindow_OnClosing(object sender, CancelEventArgs e)
     {
         // Closing this window shuts down the whole app.
+        m_GlobalHook.Dispose();
         App.ExitApp();
     }
 }
