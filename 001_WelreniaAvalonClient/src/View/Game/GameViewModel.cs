@@ -127,6 +127,8 @@ namespace Welrenia.Avalon.Client.View.Game
                 }
                 _isChatRadioActive = value;
                 OnPropertyChanged();
+                // The radio is the chat wheel: the cursor's place is saved as it opens and restored as it closes.
+                IsChatWheelActive = value;
             }
         }
 
