@@ -54,7 +54,7 @@ namespace Welrenia.Avalon.Client.Services
                 var valueElemType = valueType.IsGenericType
                                         ? valueType.GetGenericArguments()[0]
                                         : valueType.GetElementType();
-                if (valueElemType.IsPrimitive || valueElemType == typeof(string))
+                if (valueElemType.IsValueType || valueElemType == typeof(string))
                 {
                     var enumerable = properties[key] as System.Collections.IEnumerable;
                     properties[key] = string.Join(separator, enumerable.Cast<object>());

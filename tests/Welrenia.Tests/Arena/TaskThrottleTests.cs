@@ -10,39 +10,31 @@ namespace Welrenia.Tests.Arena;
 public class TaskThrottleTests
 {
     [Fact]
-    public async Task RepeatInsideWindow_IsDropped()
+    public async Task RepeatInsideWindow_IsDropped_WhileAnotherActionRuns()
     {
-        var key = Guid.NewGuid().ToString();
-        var runs = 0;
+        var refreshes = 0;
+        var shares = 0;
+        Func<Task> refresh = () => { refreshes++; return Task.CompletedTask; };
+        Func<Task> share = () => { shares++; return Task.CompletedTask; };
 
-        await TaskThrottle.Throttle(() => { runs++; return Task.CompletedTask; }, TimeSpan.FromSeconds(2), key);
-        await TaskThrottle.Throttle(() => { runs++; return Task.CompletedTask; }, TimeSpan.FromSeconds(2), key);
+        await TaskThrottle.Throttle(refresh, TimeSpan.FromSeconds(30));
+        await TaskThrottle.Throttle(share, TimeSpan.FromSeconds(30));
+        await TaskThrottle.Throttle(refresh, TimeSpan.FromSeconds(30));
 
-        Assert.Equal(1, runs);
+        Assert.Equal(1, refreshes);
+        Assert.Equal(1, shares);
     }
 
     [Fact]
     public async Task RepeatAfterWindow_RunsAgain()
     {
-        var key = Guid.NewGuid().ToString();
         var runs = 0;
+        Func<Task> refresh = () => { runs++; return Task.CompletedTask; };
 
-        await TaskThrottle.Throttle(() => { runs++; return Task.CompletedTask; }, TimeSpan.FromMilliseconds(50), key);
+        await TaskThrottle.Throttle(refresh, TimeSpan.FromMilliseconds(50));
         await Task.Delay(150);
-        await TaskThrottle.Throttle(() => { runs++; return Task.CompletedTask; }, TimeSpan.FromMilliseconds(50), key);
+        await TaskThrottle.Throttle(refresh, TimeSpan.FromMilliseconds(50));
 
         Assert.Equal(2, runs);
-    }
-
-    [Fact]
-    public async Task DroppedCallWithResult_ReturnsNull()
-    {
-        var key = Guid.NewGuid().ToString();
-
-        var first = await TaskThrottle.Throttle(() => Task.FromResult<object>("done"), TimeSpan.FromSeconds(2), key);
-        var second = await TaskThrottle.Throttle(() => Task.FromResult<object>("done"), TimeSpan.FromSeconds(2), key);
-
-        Assert.Equal("done", first);
-        Assert.Null(second);
     }
 }

@@ -1,6 +1,7 @@
 using Welrenia.Avalon.Communication.DataObject.DTO.Account;
 using Welrenia.Avalon.Communication.DataObject.DTO.AvalonTest;
 using Welrenia.Avalon.Communication.DataObject.Web;
+using RalvoZa.Controllers.Lobby.Lobby;
 using Xunit;
 using ClientHttpUtil = Welrenia.Avalon.Client.Services.HttpUtil;
 
@@ -38,5 +39,16 @@ public class ClientHttpUtilTests
 
         Assert.Equal("GET", server.Method);
         Assert.Contains("UserId=" + userId, server.Url.Query);
+    }
+
+    [Fact]
+    public void GuidList_IsJoinedInTheQuery()
+    {
+        var first = Guid.NewGuid();
+        var second = Guid.NewGuid();
+
+        var query = ClientHttpUtil.ToQueryString(new ListLobbies { Lobbies = { first, second } });
+
+        Assert.Equal("Lobbies=" + Uri.EscapeDataString(first + "," + second), query);
     }
 }

@@ -14,9 +14,8 @@ namespace Welrenia.Avalon.Client.View.Arena
 
         public static async Task<object> Throttle( Func<Task<object>> task, TimeSpan throttle, string additionalKey = null)
         {
-            // The key comes from the delegate's type, not from the method it wraps. Every call of
-            // this overload therefore shares one key unless additionalKey differs.
-            var taskName = task.GetType()?.FullName + "_" + additionalKey;
+            // The key comes from the method the delegate wraps, so each caller has its own window.
+            var taskName = task.Method.DeclaringType?.FullName + "." + task.Method.Name + "_" + additionalKey;
 
             if (!string.IsNullOrWhiteSpace(taskName))
             {
@@ -41,7 +40,7 @@ namespace Welrenia.Avalon.Client.View.Arena
 
         public static async Task Throttle(Func<Task> task, TimeSpan throttle, string additionalKey = null)
         {
-            var taskName = task.GetType()?.FullName + "_" + additionalKey;
+            var taskName = task.Method.DeclaringType?.FullName + "." + task.Method.Name + "_" + additionalKey;
 
             if (!string.IsNullOrWhiteSpace(taskName))
             {

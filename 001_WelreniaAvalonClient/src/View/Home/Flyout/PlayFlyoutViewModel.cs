@@ -189,7 +189,7 @@ namespace Welrenia.Avalon.Client.View.Home.Flyout
                 {
                     if (queueSettings.IsAllPick && this.LoginService.MyUser.IsGroupedWithPlayers)
                     {
-                        arenaSettings |= EArenaSettings.AllPick;
+                        arenaSettings |= EArenaSettings.Unranked;
                     }
                     else if (queueSettings.IsSkirmish)
                     {
@@ -198,7 +198,7 @@ namespace Welrenia.Avalon.Client.View.Home.Flyout
                 }
 
                 if (queueSettings.IsClassic) arenaSettings |= EArenaSettings.Classic;
-                if (queueSettings.IsRealmSpecific) arenaSettings |= EArenaSettings.RealmSpecific;
+                if (queueSettings.IsRealmSpecific) arenaSettings |= EArenaSettings.RvR;
                 
                 using (var client = this.LoginService.GetDefaultAuthClient())
                 {

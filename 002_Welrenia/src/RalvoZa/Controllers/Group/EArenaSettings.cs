@@ -14,6 +14,4 @@ public enum EArenaSettings
     Skirmish = 8,
     Classic = 16,
     RvR = 32,
-    AllPick = 64,
-    RealmSpecific = 128,
 }

@@ -44,7 +44,7 @@ public static class HttpUtil
 
 			// Collections of complex elements are left as they are and are JSON-encoded below when
 			// they match IEnumerable<object>.
-			if( valueElemType.IsPrimitive || ( valueElemType == typeof( string ) ) )
+			if( valueElemType.IsValueType || ( valueElemType == typeof( string ) ) )
 			{
 				var enumerable = queryValue[key] as IEnumerable;
 				queryValue[key] = string.Join( separator, enumerable.Cast<object>() );
