@@ -24,6 +24,8 @@ using Welrenia.Avalon.Client.View.Login;
 using Welrenia.Avalon.Communication.DataObject.DTO.AvalonTest;
 using Welrenia.Avalon.Communication.DataObject.DTO.Replay;
 using Welrenia.Avalon.Communication.DataObject.Interfaces;
+using MahApps.Metro.Controls;
+using MahApps.Metro.Controls.Dialogs;
 using Microsoft.AspNetCore.SignalR.Client;
 using Newtonsoft.Json;
 using Prism.Commands;
@@ -680,6 +682,14 @@ namespace Welrenia.Avalon.Client.Services
                 try
                 {
                     App.UnityContainer.Resolve<ModalDialogViewModel>().DialogMessages.Clear();
+                    // The one app-wide notice view is taken off the closing window, so the next
+                    // login's window can show it.
+                    var modalDialogView = App.UnityContainer.Resolve<ModalDialogViewModel>().View;
+                    await Application.Current.Dispatcher.Invoke(async () =>
+                    {
+                        if (Window.GetWindow(modalDialogView) is MetroWindow dialogWindow)
+                            await dialogWindow.HideMetroDialogAsync(modalDialogView);
+                    });
                 }
                 catch (Exception ex)
                 {

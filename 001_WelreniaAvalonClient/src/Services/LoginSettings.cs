@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Welrenia.Avalon.Client.View.Character;
 using Welrenia.Avalon.Communication.Annotations;
@@ -83,6 +84,10 @@ namespace Welrenia.Avalon.Client.Services
             set
             {
                 if (Equals(value, _selectedDiscordUser)) return;
+                // The selection stands in the list in place of the entry with the same Id, so the
+                // saved-logins list can select a loaded or refreshed login.
+                var index = value == null ? -1 : _discordUsers.IndexOf(_discordUsers.FirstOrDefault(o => o.Id == value.Id));
+                if (index >= 0 && !ReferenceEquals(_discordUsers[index], value)) _discordUsers[index] = value;
                 _selectedDiscordUser = value;
                 OnPropertyChanged();
                 // Both computed properties depend on the selected user, so they are raised along

@@ -816,12 +816,12 @@ namespace Welrenia.Avalon.Client.Services
                     LobbyId = lobbyId,
                 });
                 // The current lobby changes only when the response carries a lobby. Request
-                // failures are swallowed, leaving the state unchanged. The home view opens the
-                // lobby and locks the chat, keeping the earlier lock for when the lobby is left.
+                // failures are swallowed, leaving the state unchanged.
                 if (response?.Lobby != null)
                 {
                     MyUser.CurrentLobby = response.Lobby.ConvertTo<LobbyItemModel>();
-                    HomeViewModel.CurrentHomeViewModel.OnLobbyJoined();
+                    HomeViewModel.CurrentHomeViewModel.IsLobbyViewOpen = true;
+                    HomeViewModel.CurrentHomeViewModel.IsChatLocked = true;
                 }
             }
             catch (Exception e)

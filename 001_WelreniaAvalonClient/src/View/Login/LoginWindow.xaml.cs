@@ -26,6 +26,7 @@ public partial class LoginWindow : MetroWindow
     public bool _hasLaunchedSplash;
     private MainControlViewModel _mainControlViewModel;
     private MainWindowViewModel _mainWindowViewModel;
+    private MainWindow _sessionWindow;
     private Window _popupWindow;
 
     public LoginWindowViewModel Model { get; set; }
@@ -197,6 +198,19 @@ public partial class LoginWindow : MetroWindow
 
     private void ResolveViewModels()
     {
+        // Each login builds a new main window with new view models, so they are resolved again
+        // for it, and none are kept while no main window is open.
+        if (!ReferenceEquals(_sessionWindow, Model.MainWindow))
+        {
+            _sessionWindow = Model.MainWindow;
+            _mainWindowViewModel = null;
+            _game = null;
+            _mainControlViewModel = null;
+            _chatRadioViewModel = null;
+        }
+        if (_sessionWindow == null)
+            return;
+
         // Each view model is resolved only once it is registered, and stays null until then.
         if (_mainWindowViewModel == null)
             if (App.UnityContainer.IsRegistered<MainWindowViewModel>())

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using log4net;
 using Prism.Commands;
-using RalvoZa.Controllers.Group;
 using Welrenia.Avalon.Client.Services;
 using Welrenia.Avalon.Client.View.Home;
 
@@ -56,19 +55,15 @@ namespace Welrenia.Avalon.Client.View.Flyout.Lobby
         }
 
         /// <summary>
-        /// The full list is loaded first, then the subscription for lobby updates is made. Called
-        /// from the view's visibility handler, so failures are logged here.
+        /// Reloads the list each time the view is shown. Called from the view's visibility
+        /// handler, so failures are logged here. Lobby updates come through the LobbyList
+        /// subscription that LobbyService holds for the whole session.
         /// </summary>
         public async void OnVisible()
         {
             try
             {
                 await CmdRefreshLobbiesCommand(null);
-                using var client = LoginService.GetDefaultAuthClient();
-                await HttpUtil.Request<SubscribeViewResponse>(client, new SubscribeView
-                {
-                    Subscription = EViewSubscription.LobbyList
-                });
             }
             catch (Exception e)
             {
@@ -77,22 +72,10 @@ namespace Welrenia.Avalon.Client.View.Flyout.Lobby
         }
 
         /// <summary>
-        /// Counterpart of the subscription made in OnVisible.
+        /// Hiding the view keeps the session's LobbyList subscription, so nothing is sent.
         /// </summary>
-        public async void OnHidden()
+        public void OnHidden()
         {
-            try
-            {
-                using var client = LoginService.GetDefaultAuthClient();
-                await HttpUtil.Request<UnsubscribeViewResponse>(client, new UnsubscribeView
-                {
-                    Subscription = EViewSubscription.LobbyList
-                });
-            }
-            catch (Exception e)
-            {
-                _log?.Warn(e);
-            }
         }
 
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
