@@ -483,7 +483,8 @@ namespace Welrenia.Avalon.Client
 
     public async Task CmdHideOverlayCommand()
     {
-      IsHidingGameOverlay = true;
+      // The same button hides the game overlay and brings it back.
+      IsHidingGameOverlay = !IsHidingGameOverlay;
     }
 
     /// <summary>
