@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -397,8 +398,12 @@ public class ChatViewModel : INotifyPropertyChanged, IMultiView
 				{
 					switch (msg.Action)
 					{
-						// This action is accepted but does nothing here.
+						// The link is in CustomData. As with the web popup's external link, only an
+						// absolute http or https link goes to the browser.
 						case EChatMessageAction.OpenLink:
+							if (Uri.TryCreate(msg.CustomData ?? "", UriKind.Absolute, out var link)
+								&& (link.Scheme == Uri.UriSchemeHttp || link.Scheme == Uri.UriSchemeHttps))
+								Process.Start(new ProcessStartInfo(link.AbsoluteUri) { UseShellExecute = true, Verb = "open" });
 							break;
 						case EChatMessageAction.LobbyInvite:
 							await this.SubscriptionService.TryHandleJoinLobby(msg.UniqueId);
