@@ -422,13 +422,13 @@ public partial class ProfileView : UserControl
 
     private void PlayerListDoubleClickEventSetter_OnHandler(object sender, MouseButtonEventArgs e)
     {
-        if (sender is ListBoxItem lbi)
+        if (sender is DataGridCell cell)
         {
-            if (lbi.DataContext is PeerDataItemModel player)
+            if (cell.DataContext is PeerDataItemModel player)
             {
                 Model.CmdAddPeerFilterCommand(player);
             }
-            else if (lbi.DataContext is FoeDataItemModel foe)
+            else if (cell.DataContext is FoeDataItemModel foe)
             {
                 Model.CmdAddFoeFilterCommand(foe);
             }
