@@ -191,6 +191,9 @@ namespace Welrenia.Avalon.Client.View.Logs
                 // Any exception during shutdown is swallowed so that closing the window never
                 // throws.
                 _readingLocalLogCancellationTokenSource?.Cancel();
+                _updateLogsTimer.Stop();
+                LoginService.MessageService.WebRequestLogAdded -= MessageServiceOnWebRequestLogAdded;
+                LoginService.MessageService.SignalRLogAdded -= MessageServiceOnSignalRLogAdded;
 
                 LoginService.MessageService.IsServerApiLoggingEnabled = false;
                 LoginService.MessageService.IsSignalRLoggingEnabled = false;
