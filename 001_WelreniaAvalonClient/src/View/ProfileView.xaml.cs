@@ -422,13 +422,13 @@ public partial class ProfileView : UserControl
 
     private void PlayerListDoubleClickEventSetter_OnHandler(object sender, MouseButtonEventArgs e)
     {
-        if (sender is DataGridCell cell)
+        if (sender is FrameworkElement lbi)
         {
-            if (cell.DataContext is PeerDataItemModel player)
+            if (lbi.DataContext is PeerDataItemModel player)
             {
                 Model.CmdAddPeerFilterCommand(player);
             }
-            else if (cell.DataContext is FoeDataItemModel foe)
+            else if (lbi.DataContext is FoeDataItemModel foe)
             {
                 Model.CmdAddFoeFilterCommand(foe);
             }
