@@ -6,10 +6,16 @@ using System.Windows.Controls;
 namespace MahApps.Metro.Controls;
 
 /// <summary>
-/// An items control whose drop-down state is IsExpanded.
+/// An items control whose default template (Themes/Generic.xaml) is a toggle button and a popup
+/// holding the items, open while IsExpanded.
 /// </summary>
 public class DropDownButton : ItemsControl
 {
+    static DropDownButton()
+    {
+        DefaultStyleKeyProperty.OverrideMetadata(typeof(DropDownButton), new FrameworkPropertyMetadata(typeof(DropDownButton)));
+    }
+
     public static readonly DependencyProperty IsExpandedProperty =
         DependencyProperty.Register(nameof(IsExpanded), typeof(bool), typeof(DropDownButton),
             new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
