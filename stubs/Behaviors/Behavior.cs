@@ -5,25 +5,13 @@ using System.Windows;
 namespace Microsoft.Xaml.Behaviors;
 
 /// <summary>
-/// Behaviour attached to one object of type T: Attach sets AssociatedObject and calls OnAttached,
-/// Detach calls OnDetaching and clears it.
+/// Behaviour for one object of type T (AssociatedObject). The client attaches none; its behaviours
+/// only override OnAttached and OnDetaching.
 /// </summary>
 public abstract class Behavior<T> : DependencyObject
     where T : DependencyObject
 {
-    protected T AssociatedObject { get; private set; }
-
-    public void Attach(DependencyObject dependencyObject)
-    {
-        AssociatedObject = (T)dependencyObject;
-        OnAttached();
-    }
-
-    public void Detach()
-    {
-        OnDetaching();
-        AssociatedObject = null;
-    }
+    protected T AssociatedObject { get; }
 
     protected virtual void OnAttached()
     {

@@ -1,17 +1,13 @@
 // Stand-in for the Hardcodet.NotifyIcon.Wpf library (Hardcodet.Wpf.TaskbarNotification.TaskbarIcon):
 // written from this client's callers.
-using System;
 using System.Windows;
 
 namespace Hardcodet.Wpf.TaskbarNotification;
 
 /// <summary>
 /// A tray icon element. The client gives it no icon source, so there is nothing to show in the
-/// tray and nothing to release.
+/// tray.
 /// </summary>
-public class TaskbarIcon : FrameworkElement, IDisposable
+public class TaskbarIcon : FrameworkElement
 {
-    public void Dispose()
-    {
-    }
 }

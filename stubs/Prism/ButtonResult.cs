@@ -4,7 +4,6 @@ namespace Prism.Services.Dialogs;
 
 public enum ButtonResult
 {
-    None,
     OK,
     Yes,
     No

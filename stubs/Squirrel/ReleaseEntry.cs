@@ -13,11 +13,10 @@ public class ReleaseEntry
     private static readonly Regex FileNamePattern =
         new Regex(@"^(?<name>.+?)-(?<version>\d+(\.\d+){1,2}(-[0-9A-Za-z.\-]+?)?)-(?<kind>full|delta)\.nupkg$", RegexOptions.IgnoreCase);
 
-    private ReleaseEntry(string sha1, string filename, long filesize, string packageName, SemanticVersion version, bool isDelta)
+    private ReleaseEntry(string sha1, string filename, string packageName, SemanticVersion version, bool isDelta)
     {
         SHA1 = sha1;
         Filename = filename;
-        Filesize = filesize;
         PackageName = packageName;
         Version = version;
         IsDelta = isDelta;
@@ -26,8 +25,6 @@ public class ReleaseEntry
     public string SHA1 { get; }
 
     public string Filename { get; }
-
-    public long Filesize { get; }
 
     public string PackageName { get; }
 
@@ -41,7 +38,7 @@ public class ReleaseEntry
     public static ReleaseEntry ParseReleaseEntry(string line)
     {
         var fields = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-        if (fields.Length != 3 || !long.TryParse(fields[2], out var size))
+        if (fields.Length != 3 || !long.TryParse(fields[2], out _))
         {
             return null;
         }
@@ -53,7 +50,7 @@ public class ReleaseEntry
             return null;
         }
 
-        return new ReleaseEntry(fields[0], filename, size, match.Groups["name"].Value,
+        return new ReleaseEntry(fields[0], filename, match.Groups["name"].Value,
             SemanticVersion.Parse(match.Groups["version"].Value),
             string.Equals(match.Groups["kind"].Value, "delta", StringComparison.OrdinalIgnoreCase));
     }

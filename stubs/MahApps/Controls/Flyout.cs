@@ -61,7 +61,6 @@ public class Flyout : ContentControl
         var position = Position;
         SetCurrentValue(HorizontalAlignmentProperty, position == Position.Left ? HorizontalAlignment.Left
             : position == Position.Right ? HorizontalAlignment.Right : HorizontalAlignment.Stretch);
-        SetCurrentValue(VerticalAlignmentProperty, position == Position.Top ? VerticalAlignment.Top
-            : position == Position.Bottom ? VerticalAlignment.Bottom : VerticalAlignment.Stretch);
+        SetCurrentValue(VerticalAlignmentProperty, position == Position.Bottom ? VerticalAlignment.Bottom : VerticalAlignment.Stretch);
     }
 }

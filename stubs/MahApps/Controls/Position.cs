@@ -9,6 +9,5 @@ public enum Position
 {
     Left,
     Right,
-    Top,
     Bottom
 }
