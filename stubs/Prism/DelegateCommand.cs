@@ -28,7 +28,7 @@ public class DelegateCommand : DelegateCommandBase
         _executeMethod();
     }
 
-    public bool CanExecute()
+    private bool CanExecute()
     {
         return _canExecuteMethod();
     }

@@ -19,7 +19,7 @@ public abstract class DelegateCommandBase : ICommand
 
     public event EventHandler CanExecuteChanged;
 
-    public void RaiseCanExecuteChanged()
+    private void RaiseCanExecuteChanged()
     {
         var handler = CanExecuteChanged;
         if (handler == null)

@@ -29,7 +29,7 @@ public class DelegateCommand<T> : DelegateCommandBase
         _executeMethod(parameter);
     }
 
-    public bool CanExecute(T parameter)
+    private bool CanExecute(T parameter)
     {
         return _canExecuteMethod(parameter);
     }

@@ -20,7 +20,7 @@ public static class ViewModelLocationProvider
     /// Creates the view model of the view and hands it to setDataContext; a view without a
     /// matching view model type is left alone.
     /// </summary>
-    public static void AutoWireViewModelChanged(object view, Action<object, object> setDataContext)
+    internal static void AutoWireViewModelChanged(object view, Action<object, object> setDataContext)
     {
         var viewModelType = GetViewModelType(view.GetType());
         if (viewModelType == null)

@@ -38,7 +38,7 @@ public class SemanticVersion : IComparable<SemanticVersion>, IEquatable<Semantic
         return new SemanticVersion(parts[0], parts[1], parts.Length > 2 ? parts[2] : 0, release);
     }
 
-    public static bool TryParse(string text, out SemanticVersion version)
+    internal static bool TryParse(string text, out SemanticVersion version)
     {
         try
         {
