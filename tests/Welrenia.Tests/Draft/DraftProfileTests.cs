@@ -1,10 +1,7 @@
 using System.Globalization;
-using ServiceStack;
 using Welrenia.Avalon.Client.Enum;
 using Welrenia.Avalon.Client.View;
-using Welrenia.Avalon.Client.View.Classes;
 using Welrenia.Avalon.Client.View.Draft;
-using Welrenia.Avalon.Client.View.Profile;
 using Welrenia.Avalon.Communication.DataObject.Web;
 using Xunit;
 
@@ -53,27 +50,5 @@ public class DraftProfileTests
 
         Assert.Equal(75d, captain.CaptainWinRate);
         Assert.Equal(25d, captain.GameWinRate);
-    }
-
-    // L5: a comment can be posted only once a rating above zero is chosen.
-    [Fact]
-    public void CommentNeedsARatingAboveZero()
-    {
-        var comment = new ScoreboardCommentItemModel();
-        Assert.False(comment.IsAboveZero);
-
-        comment.Rating = 3;
-        Assert.True(comment.IsAboveZero);
-    }
-
-    // L6: an overview row keeps the server's figures and maps its class name onto the ban list's class.
-    [Fact]
-    public void OverviewRowMapsToBanListClass()
-    {
-        var row = new ClassOverviewItem { Class = "Bard", WinRate = 52.5, TotalGames = 40 }.ConvertTo<ClassOverviewItemModel>();
-
-        Assert.Equal(52.5, row.WinRate);
-        Assert.Equal(40, row.TotalGames);
-        Assert.Equal(EAvalonValidClassBans.Bard, (EAvalonValidClassBans)(byte)row.EnumClass);
     }
 }

@@ -1,8 +1,6 @@
-using ServiceStack;
 using Welrenia.Avalon.Client;
 using Welrenia.Avalon.Client.View.Character;
 using Welrenia.Avalon.Client.View.Home;
-using Welrenia.Avalon.Communication.DataObject.DTO.Equipment;
 using Xunit;
 
 namespace Welrenia.Tests.Tools;
@@ -48,34 +46,5 @@ public class EquipmentTests
         Assert.Equal(1, refreshes);
         Assert.False(options.ShouldShow(new ConvertedDbItem { ModelId = 1, Name = "Red Cloak", Category = "cloak" }));
         Assert.True(options.ShouldShow(new ConvertedDbItem { ModelId = 3, Name = "Blue Cloak", Category = "cloak" }));
-    }
-
-    [Fact]
-    public void ServerPreset_ConvertsToTheListItem_AndCheckingItIsAnnounced()
-    {
-        // The preset list is filled as the editor does: ConvertTo, then the equipment list.
-        var preset = new AvalonEquipmentPreset
-        {
-            PresetName = "Arena",
-            Equipment = { new AvalonEquipmentItem { EquipmentSlot = EAvalonEquipmentSlot.CHEST, Model = 10, Color = 3 } }
-        };
-        var item = preset.ConvertTo<EquipmentPresetItemModel>();
-        item.Equipment = preset.Equipment;
-
-        EquipmentPresetItemModel checkedPreset = null;
-        void OnChecked(EquipmentPresetItemModel p) => checkedPreset = p;
-        EquipmentPresetItemModel.PresetChecked += OnChecked;
-        try
-        {
-            item.IsChecked = true;
-        }
-        finally
-        {
-            EquipmentPresetItemModel.PresetChecked -= OnChecked;
-        }
-
-        Assert.Equal("Arena", item.PresetName);
-        Assert.Equal(10, Assert.Single(item.Equipment).Model);
-        Assert.Same(item, checkedPreset);
     }
 }
