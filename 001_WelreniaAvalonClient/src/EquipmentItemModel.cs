@@ -275,7 +275,7 @@ public class EquipmentItemModel : INotifyPropertyChanged, IApiEquipmentItem
 
         public int GetHashCode(EquipmentItemModel obj)
         {
-            return ((((((((obj._color * 397) ^ (int)obj._equipmentSlot) * 397 ^ obj._gridColumn) * 397 ^ obj._gridRow) * 397 ^ obj._isEnabled.GetHashCode()) * 397 ^ obj._isSelected.GetHashCode()) * 397 ^ obj._model) * 397 ^ (obj._name != null ? obj._name.GetHashCode() : 0)) * 397 ^ obj._isEmblemed.GetHashCode();
+            return (((((((obj._color * 397) ^ (int)obj._equipmentSlot) * 397 ^ obj._gridColumn) * 397 ^ obj._gridRow) * 397 ^ obj._isEnabled.GetHashCode()) * 397 ^ obj._model) * 397 ^ (obj._name != null ? obj._name.GetHashCode() : 0)) * 397 ^ obj._isEmblemed.GetHashCode();
         }
     }
 }
