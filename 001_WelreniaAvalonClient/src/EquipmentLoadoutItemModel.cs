@@ -49,14 +49,17 @@ public class EquipmentLoadoutItemModel : INotifyPropertyChanged
     {
         public bool Equals(EquipmentLoadoutItemModel x, EquipmentLoadoutItemModel y)
         {
-            // One-way containment: each item in x needs an equal item in y, and neither counts nor
-            // LoadoutName are compared, so {A} equals {A, B}.
+            // Two-way containment: each item in x needs an equal item in y and each item in y an equal
+            // item in x; neither counts nor LoadoutName are compared, so {A} equals {A, A}.
             if (!ReferenceEquals(null, y) && !ReferenceEquals(x, null))
             {
                 if (x.Equipment != null && y.Equipment != null)
                 {
                     foreach (var item in x.Equipment)
                         if (y.Equipment.All(o => !Equals(o, item)))
+                            return false;
+                    foreach (var item in y.Equipment)
+                        if (x.Equipment.All(o => !Equals(o, item)))
                             return false;
                 }
                 else if (x.Equipment != null && y.Equipment == null)
@@ -73,7 +76,8 @@ public class EquipmentLoadoutItemModel : INotifyPropertyChanged
         public int GetHashCode(EquipmentLoadoutItemModel obj)
         {
             if (obj.Equipment == null) return 0;
-            return obj.Equipment.GetHashCode();
+            // Item hashes are not known to agree with item equality, so all non-null lists share one hash.
+            return 1;
         }
     }
     public override bool Equals(object obj)

@@ -30,6 +30,11 @@ public class EquipmentTests
 
         current.Equipment[0].Model = 10;
         Assert.True(EquipmentLoadoutItemModel.EquipmentComparer.Equals(baseline, current));
+
+        // An added item is a change too, whichever side is compared first.
+        current.Equipment.Add(new EquipmentItemModel { EquipmentSlot = EAvalonEquipmentSlot.BOOTS, Model = 30 });
+        Assert.False(EquipmentLoadoutItemModel.EquipmentComparer.Equals(baseline, current));
+        Assert.False(EquipmentLoadoutItemModel.EquipmentComparer.Equals(current, baseline));
     }
 
     [Fact]
