@@ -361,8 +361,8 @@ public class LoginAccountItemModel : INotifyPropertyChanged, IApiDaocLinkedAccou
             var characterFilterText = MainControlViewModel.CurrentMainControlViewModel.CharacterFilterText;
             if (false == string.IsNullOrWhiteSpace(characterFilterText))
             {
-                result = cli.GameCharacter.Name.ToLower().Contains(characterFilterText.ToLower())
-                         || cli.GameCharacter.Class.ToString().ToLower().Contains(characterFilterText.ToLower())
+                result = cli.GameCharacter?.Name?.ToLower().Contains(characterFilterText.ToLower()) == true
+                         || cli.GameCharacter?.Class.ToString().ToLower().Contains(characterFilterText.ToLower()) == true
                     ;
             }
 
