@@ -475,7 +475,7 @@ namespace Welrenia.Avalon.Client
                 {
                     View.WindowState = WindowState.Minimized;
                 }
-                else
+                else if (View.WindowState == WindowState.Minimized)
                 {
                     // Restoring returns to maximized while full screen is on, so un-minimizing
                     // does not drop out of full screen.
