@@ -430,7 +430,7 @@ namespace Welrenia.Avalon.Client.Services
                 anyChange = true;
             }
 
-            if (matchingUser.IsGrouped != status.IsGrouped)
+            if (status.IsGrouped != null && matchingUser.IsGrouped != status.IsGrouped)
             {
                 matchingUser.IsGrouped = status.IsGrouped.Value;
                 anyChange = true;
@@ -485,7 +485,7 @@ namespace Welrenia.Avalon.Client.Services
                 anyChange = true;
             }
 
-            if (matchingUser.GroupId != status.GroupId)
+            if (status.GroupId != null && matchingUser.GroupId != status.GroupId)
             {
                 matchingUser.GroupId = status.GroupId.Value;
                 anyChange = true;
