@@ -64,9 +64,8 @@ namespace Welrenia.Avalon.Client.Services
             // Concat all key-value pairs into a string separated by ampersand
             return string.Join("&", properties.Select(x => {
                 var obj = x.Value;
-                // Collections still unjoined are sent as JSON text. The IEnumerable<object> match
-                // needs reference-type elements.
-                if (x.Value is System.Collections.Generic.IEnumerable<object>)
+                // Collections still unjoined are sent as JSON text, whatever their element type.
+                if (!(x.Value is string) && x.Value is System.Collections.IEnumerable)
                 {
                     obj = JsonConvert.SerializeObject(x.Value, ConfigManager.IgnoreSerializerErrorSettings);
                 }
