@@ -165,7 +165,7 @@ public class PlayerOverlayInformationService : INotifyPropertyChanged
         var powerBuffer = new byte[4];
         var targetNameBuffer = new byte[20];
 
-        while (_thread != null)
+        while (_thread == Thread.CurrentThread)
         {
             if (App.IsExiting)
             {
@@ -286,10 +286,7 @@ public class PlayerOverlayInformationService : INotifyPropertyChanged
 
     private void RuntimeOverlaySettingsOnPlayerSummaryEdited(bool obj)
     {
-        if (RuntimeSettings?.RuntimeOverlaySettings?.IsPlayerSummaryEnabled == true)
-        {
-            StartPlayerSummaryThread();
-        }
+        StartPlayerSummaryThread();
     }
 
     private void GameServiceOnGameProcessChanged(Process? proc)
