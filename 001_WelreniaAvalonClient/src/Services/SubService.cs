@@ -61,7 +61,7 @@ namespace Welrenia.Avalon.Client.Services
 
                     // Update is not awaited, so an async void override returns at its first await
                     // and the delay below starts at once.
-                    Update(ServiceCancellationTokenSource.Token);
+                    Update(UpdateCancellationTokenSource.Token);
 
                     await Task.Delay(UpdateInterval, ServiceCancellationTokenSource.Token);
                 }
@@ -86,7 +86,7 @@ namespace Welrenia.Avalon.Client.Services
             if(cancelOld)
                 UpdateCancellationTokenSource?.Cancel();
 
-            UpdateCancellationTokenSource = new CancellationTokenSource();
+            UpdateCancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(ServiceCancellationTokenSource.Token);
             UpdateCancellationTokenSource.CancelAfter(UpdateTimeout);
         }
 
