@@ -513,11 +513,11 @@ namespace Welrenia.Avalon.Client.Services
                             {
                                 AffirmAction = async () =>
                                 {
-                                    // myUserInArena is the value captured when the request
-                                    // arrived, not re-read on click. The switch is skipped if the
+                                    // The arena state is re-read on click, not the value captured
+                                    // when the request arrived. The switch is skipped if the
                                     // current character already has the suggested name, ignoring
                                     // case.
-                                    if (myUserInArena || 
+                                    if ((MyUser?.InArena ?? false) || 
                                         string.Equals(MyUser.CurrentCharacter?.Name, changeRequest?.SuggestedCharacter?.Name, StringComparison.InvariantCultureIgnoreCase))
                                     {
                                         return;
