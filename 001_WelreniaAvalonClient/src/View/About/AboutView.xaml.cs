@@ -275,6 +275,10 @@ namespace Welrenia.Avalon.Client.View.About
                         _scrollViewer.ScrollToVerticalOffset(transformedBounds.Top +
                                                              _scrollViewer.VerticalOffset);
                     }
+                    catch (InvalidOperationException)
+                    {
+                        // The element is not under the ScrollViewer, so there is nothing to scroll to.
+                    }
                     finally
                     {
                         // ScrollChanged fires after layout, so the guard is held 500 ms before
