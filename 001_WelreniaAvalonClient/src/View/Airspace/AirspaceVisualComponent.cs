@@ -18,7 +18,7 @@ namespace Welrenia.Avalon.Client.View.Airspace
     {
         private readonly ILog _log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        public static readonly string AppDataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonPrograms);
+        public static readonly string AppDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 
         private AirspaceView _airspaceView;
 
