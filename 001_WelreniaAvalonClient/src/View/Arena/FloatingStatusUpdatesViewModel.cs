@@ -181,7 +181,7 @@ public class FloatingStatusUpdatesViewModel : INotifyPropertyChanged, IDisposabl
         // Counts down 0.1 per 100 ms tick and clamps at zero, so 1.0 reaches 0 after ten ticks.
         if (DelayRemaining > 0) DelayRemaining = (float)Math.Max(0, DelayRemaining - 0.1);
         
-        if (CooldownComplete > 0) CooldownComplete = (float)Math.Max(0, CooldownComplete + 0.1);
+        if (CooldownComplete > 0) CooldownComplete = (float)Math.Max(0, CooldownComplete - 0.1);
 
         // Everything queued since the last tick folds into one entry per category. For example,
         // 120 and 80 arriving within the same 100 ms show as a single 200.
