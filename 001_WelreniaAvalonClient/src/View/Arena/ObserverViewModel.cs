@@ -285,6 +285,15 @@ namespace Welrenia.Avalon.Client.View.Arena
         public void Dispose()
         {
             SubscriptionService.ObserverArenaStatusChanged -= OnObserverArenaStatusChanged;
+            SubscriptionService.OverlayRefreshRequired -= LoginServiceOnOverlayRefreshRequired;
+            SubscriptionService.ArenaStatisticUpdate -= LoginServiceOnArenaStatisticUpdate;
+            RuntimeSettings.RuntimeOverlaySettings.OverlayGroupWindowSettings.PropertyChanged -= RuntimeOverlaySettingsOnPropertyChanged;
+            GroupService.Instance.MyUserUpdated -= OnInstanceOnMyUserUpdated;
+            this.ArenaStatisticListModel.PercentUpdated -= ArenaStatisticListModelOnPercentUpdated;
+            _updateTimer.Stop();
+            _updateTimer.Tick -= UpdateCallback;
+            _scoreboardVisibleTimer.Stop();
+            _scoreboardVisibleTimer.Tick -= ScoreboardVisibleTimerOnTick;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -396,7 +405,7 @@ namespace Welrenia.Avalon.Client.View.Arena
                 // changed on the dispatcher thread.
                 await Application.Current.Dispatcher.Invoke(async () =>
                 {
-                    await HandleStatisticsChanged().ConfigureAwait(false);
+                    await HandleStatisticsChanged();
 
                     using (HttpClient cl = LoginService.GetDefaultAuthClient())
                     {
