@@ -258,7 +258,7 @@ public class CharacterMacroViewModel : INotifyPropertyChanged
         var gameIcon = GameService.GameIcons.FirstOrDefault(o => o.Index == ability.IconId);
         if (newItem.SpellId > 0)
         {
-            var spell = GameService.GameSpells.FirstOrDefault(o => o.Index == ability.IconId)?.Icon;
+            var spell = GameService.GameSpells.FirstOrDefault(o => o.Index == ability.SpellId)?.Icon;
             if (spell != null) gameIcon = spell;
         }
         if (newItem.StyleId > 0)
