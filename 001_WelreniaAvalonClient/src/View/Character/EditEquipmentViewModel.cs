@@ -652,21 +652,28 @@ public class EditEquipmentViewModel : INotifyPropertyChanged, IDisposable
 			return;
 		await Task.Run(async () =>
 		{
+			List<EquipmentItemModel>? pendingItems = null;
 			try
 			{
 				IsSubmitting = true;
 				if (CurrentLoadout != null)
 				{
+					pendingItems = CurrentLoadout.Equipment.Where(x => ignoreChanged || x.IsChanged).ToList();
 					// With ignoreChanged, every item is sent; otherwise only items flagged
 					// IsChanged. If nothing qualifies, no request is made.
 					var convertedEquipment = ConvertEquipItemModelToAvalon(CurrentLoadout.Equipment, ignoreChanged);
 					if (convertedEquipment.Count > 0)
-						await HttpUtil.Request<UpdateEquipmentPreviewResponse>(_loginService.LoginClient,
+					{
+						var response = await HttpUtil.Request<UpdateEquipmentPreviewResponse>(_loginService.LoginClient,
 							new UpdateEquipmentPreview
 							{
 								Items = convertedEquipment,
 								SaveComplete = isSaveButton
 							});
+						// Request gives null when the request failed, which the catch below handles.
+						if (response == null)
+							throw new HttpRequestException("The equipment update was not sent.");
+					}
 					// skipRefresh is false here, so it is passed on as skipClone = false. The
 					// refreshed loadout therefore also becomes the new OriginalLoadout.
 					if (!skipRefresh)
@@ -677,7 +684,14 @@ public class EditEquipmentViewModel : INotifyPropertyChanged, IDisposable
 						OriginalLoadout = CurrentLoadout?.Clone();
 				}
 			}
-			catch (Exception e) { }
+			catch (Exception e)
+			{
+				// Keep the unsent items flagged so a later submit sends them again.
+				if (pendingItems != null)
+					foreach (var item in pendingItems)
+						item.IsChanged = true;
+				_log?.Warn(e);
+			}
 			finally
 			{
 				IsSubmitting = false;
@@ -701,7 +715,11 @@ public class EditEquipmentViewModel : INotifyPropertyChanged, IDisposable
 				{
 					Kind = (PackIconMaterialKind)2115
 				},
-				AffirmAction = () => ShutdownLoadout(),
+				AffirmAction = async () =>
+				{
+					await CmdSubmitEditCommand(true, false, true, true);
+					ShutdownLoadout();
+				},
 				DeclineAction = async () =>
 				{
 					// Restores the baseline and sends every item (ignoreChanged) so the game drops
