@@ -43,6 +43,7 @@ public class ClassViewModel : INotifyPropertyChanged, IConnectedHomeView
     private bool isComparing;
     private bool _isDetailedView;
     private bool _isLoadingDetails;
+    private bool _detailsRefreshPending;
     private bool _isLoadingOverview;
     private bool _isPreDetailView;
     private string _overviewFilterText;
@@ -621,7 +622,8 @@ public class ClassViewModel : INotifyPropertyChanged, IConnectedHomeView
         return true;
     }
     /// <summary>
-    /// A call made while a load is already running returns at once. It is dropped, not queued. The
+    /// A call made while a load is already running returns at once and queues one more load, which
+    /// starts when the running one ends. The
     /// class used is the first checked one. With none checked, the list is only cleared. Errors are
     /// not caught here.
     /// </summary>
@@ -629,7 +631,11 @@ public class ClassViewModel : INotifyPropertyChanged, IConnectedHomeView
     {
         await Application.Current.Dispatcher.Invoke<Task>(async () =>
         {
-            if (IsLoadingDetails) return;
+            if (IsLoadingDetails)
+            {
+                _detailsRefreshPending = true;
+                return;
+            }
             IsLoadingDetails = true;
             try
             {
@@ -661,6 +667,11 @@ public class ClassViewModel : INotifyPropertyChanged, IConnectedHomeView
             finally
             {
                 IsLoadingDetails = false;
+                if (_detailsRefreshPending)
+                {
+                    _detailsRefreshPending = false;
+                    RefreshDetailedView().ConfigureAwait(false);
+                }
             }
         });
     }
