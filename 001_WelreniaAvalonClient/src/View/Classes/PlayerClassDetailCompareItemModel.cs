@@ -55,7 +55,7 @@ public class PlayerClassDetailCompareItemModel : INotifyPropertyChanged
         get => _avgCcPm;
         set
         {
-            if (value.Equals(_avgCcPm)) return;
+            if (value == _avgCcPm) return;
             _avgCcPm = value;
             OnPropertyChanged();
         }
@@ -301,7 +301,7 @@ public class PlayerClassDetailCompareItemModel : INotifyPropertyChanged
         get => _winRate;
         set
         {
-            if (value.Equals(_winRate)) return;
+            if (value == _winRate) return;
             _winRate = value;
             OnPropertyChanged();
         }
