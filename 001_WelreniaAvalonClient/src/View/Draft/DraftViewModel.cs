@@ -1364,11 +1364,15 @@ public class DraftViewModel : INotifyPropertyChanged, IDisposable
                     new GetClassInformation
                     {
                         ArenaNickname = arenaPlayerModel.ArenaNickname,
-                        ResultLimit = (int)ArenaClassLimit.Medium,
+                        ResultLimit = 250,
                         ClassId = null,
                     }) : null;
 
-                if (SelectedCompositePlayer is { } comp)
+                if (!includeClass)
+                {
+                    await UpdatePlayerCompositeClasses(arenaPlayerModel?.ArenaNickname);
+                }
+                else if (SelectedCompositePlayer is { } comp)
                 {
                     comp.ClassPlayedData = new(resp2?.ArenaPlayedInformation?.ArenaClasses?
                             .ConvertTo<List<ArenaClassInformationItemModel>>()?
