@@ -277,9 +277,13 @@ namespace Welrenia.Avalon.Client.View.Home.Flyout
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                this._log?.Error(e);
+                if (this.View != null)
+                {
+                    this.View.StatusMessageFlyoutView.Model.StatusMessage = "Error Finding Match";
+                }
             }
         }
 
