@@ -1126,7 +1126,7 @@ namespace Welrenia.Avalon.Client.View.Home
                 await Task.Run(async () =>
                 {
                     await ChatService.CancelInviteUser(user);
-                }).ConfigureAwait(false);
+                });
             }
         }
 
@@ -1302,7 +1302,7 @@ namespace Welrenia.Avalon.Client.View.Home
 
                         // Ids are resolved against GroupService's user list, so ids of users not
                         // in that list are dropped from both lists.
-                        var moderators = GroupService.Instance.Users.Where(o => channel.ModeratorsIds.Contains(o.UserId)).ToList();
+                        var moderators = GroupService.Instance.Users.Where(o => channel.ModeratorsIds?.Contains(o.UserId) == true).ToList();
                         var users = GroupService.Instance.Users.Where(o => channel.UserIds.Contains(o.UserId)).ToList();
 
                         if (Application.Current.Dispatcher != null)
