@@ -248,13 +248,14 @@ namespace Welrenia.Avalon.Client.View.Home
 
         /// <summary>
         /// The user is copied with ConvertTo, so edits made here do not reach the caller's
-        /// instance. OriginalUser and ModifiedUser are both given that same copy, and setting
+        /// instance. OriginalUser and ModifiedUser are each given their own copy, and setting
         /// ModifiedUser hooks its change tracking.
         /// </summary>
         public static implicit operator ManagementUserItemModel(UserItemModel item)
         {
             var convertedItem = item.ConvertTo<UserItemModel>();
-            return new ManagementUserItemModel() { OriginalUser = convertedItem, ModifiedUser = convertedItem, IsRoleUser = ManagementRoleIds.ContainsKey(item.UserId) };
+            var originalItem = item.ConvertTo<UserItemModel>();
+            return new ManagementUserItemModel() { OriginalUser = originalItem, ModifiedUser = convertedItem, IsRoleUser = ManagementRoleIds.ContainsKey(item.UserId) };
         }
 
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
