@@ -6,10 +6,12 @@ using RalvoZa.Controllers.Lobby.Lobby;
 using Welrenia.Avalon.Client.Services;
 using Welrenia.Avalon.Client.View.Home;
 using Welrenia.Avalon.Communication.DataObject.Interfaces;
+using Welrenia.Tests.Services;
 using Xunit;
 
 namespace Welrenia.Tests.Home;
 
+[Collection(nameof(LoginServiceCollection))]
 public class HomeRulesTests
 {
     // D1: a user who is not grouped with others and not a friend is listed by connection status.
@@ -80,6 +82,16 @@ public class HomeRulesTests
         };
 
         Assert.Same(firstPublic, lobbyService.FirstAvailableLobby);
+    }
+
+    // D1: with nobody in a draft, no other player counts as a draft opponent.
+    [Fact]
+    public void DraftOpponent_NeedsADraft()
+    {
+        var host = new ServiceHost();
+        host.LoginService.MyUser = new UserItemModel { UserId = Guid.NewGuid() };
+
+        Assert.False(new UserItemModel { UserId = Guid.NewGuid() }.IsDraftOpponent);
     }
 
     private static LobbyItemModel Lobby(ELobbyVisibility visibility, int name) =>

@@ -304,7 +304,7 @@ namespace Welrenia.Avalon.Client.View.Home
         /// <summary>
         /// In the same draft as me but not in my group.
         /// </summary>
-        public bool IsDraftOpponent => MyUserResolved?.DraftId != Guid.Empty &&
+        public bool IsDraftOpponent => MyUserResolved?.DraftId is Guid myDraftId && myDraftId != Guid.Empty &&
                                        DraftId == MyUserResolved?.DraftId &&
                                        !IsMyGroup;
 
