@@ -643,6 +643,14 @@ namespace Welrenia.Avalon.Client.View.Login
                 } catch (Exception e) {
                     HandleStatusException(e);
                     _log?.Info(e);
+                    Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        // Brings the login window back when it was hidden but the main window never appeared.
+                        if (!View.IsVisible && MainWindow?.IsVisible != true) {
+                            View.ShowInTaskbar = true;
+                            View.Show();
+                        }
+                    });
                 }
             });
         }
