@@ -19,10 +19,13 @@ namespace Welrenia.Avalon.Client.View.Login;
 /// </summary>
 public partial class SplashWindow : MetroWindow
 {
+    private bool _closed;
+
     public SplashWindow()
     {
         InitializeComponent();
         Loaded += OnLoaded;
+        Closed += (_, _) => _closed = true;
     }
 
     private async void OnLoaded(object sender, RoutedEventArgs e)
@@ -35,7 +38,16 @@ public partial class SplashWindow : MetroWindow
             // with IsMuted = false below.
             var options = new CoreWebView2EnvironmentOptions("--autoplay-policy=no-user-gesture-required");
             var env     = await CoreWebView2Environment.CreateAsync(null, null, options);
-            await Browser.EnsureCoreWebView2Async(env);
+            if (_closed) return;
+            try
+            {
+                await Browser.EnsureCoreWebView2Async(env);
+            }
+            catch (Exception) when (_closed)
+            {
+                return;
+            }
+            if (_closed) return;
             // The entry assembly's folder is where the Resource folder is looked up.
             var exe = new FileInfo(Assembly.GetEntryAssembly().Location);
 
