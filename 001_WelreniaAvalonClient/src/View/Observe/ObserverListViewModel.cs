@@ -148,6 +148,7 @@ namespace Welrenia.Avalon.Client.View.Observe
             }
             catch (Exception e)
             {
+                _log.Error("Joining observer game failed", e);
             }
             finally
             {
@@ -188,7 +189,7 @@ namespace Welrenia.Avalon.Client.View.Observe
         }
 
         /// <summary>
-        /// Applies a pushed update for one arena: removes the first item whose ArenaId equals
+        /// Applies a pushed update for one arena: removes every item whose ArenaId equals
         /// FilterId, then appends the games in the response.
         /// </summary>
         public async Task HandleResponseFilter(GetAvailableObserverGamesResponse resp)
@@ -199,8 +200,7 @@ namespace Welrenia.Avalon.Client.View.Observe
                 {
                     await Application.Current.Dispatcher.Invoke(async () =>
                     {
-                        var old = ObserverGames.FirstOrDefault((o) => o.ArenaId == resp.FilterId);
-                        if (old != null)
+                        foreach (var old in ObserverGames.Where((o) => o.ArenaId == resp.FilterId).ToList())
                         {
                             ObserverGames.Remove(old);
                         }
@@ -211,6 +211,7 @@ namespace Welrenia.Avalon.Client.View.Observe
             }
             catch (Exception e)
             {
+                _log.Error("Applying observer game list update failed", e);
             }
         }
         
