@@ -241,9 +241,9 @@ public partial class ProfileView : UserControl
             if (_overviewScrollViewer != null)
             {
                 // Descending: this fires when the offset is at the bottom. Ascending: it fires
-                // only when the grid has nothing to scroll (ScrollableHeight 0).
-                var target = isDesc ? _overviewScrollViewer.VerticalOffset : 0;
-                if (_overviewScrollViewer.ScrollableHeight == target)
+                // when the offset is at the top.
+                var target = isDesc ? _overviewScrollViewer.ScrollableHeight : 0;
+                if (_overviewScrollViewer.VerticalOffset == target)
                 {
                     Model.CmdOpenOverviewCommand(true);
                 }
