@@ -15,6 +15,8 @@ public class DemoteCaptain : IReturn<DemoteCaptainResponse>
     /// <summary>
     /// Names the captain to demote within the draft given by DraftId.
     /// </summary>
+    [DataMember]
     public Guid CaptainId { get; set; }
+    [DataMember]
     public Guid DraftId { get; set; }
 }
