@@ -12,9 +12,11 @@ namespace Welrenia.Avalon.Communication.DataObject.DTO.Draft;
 public class PromoteCaptain : IReturn<PromoteCaptainResponse>
 {
 	/// <summary>
-	/// Lacks DataMember, so with DataContract serialization neither field is sent.
+	/// Both fields are DataMembers, so with DataContract serialization they are sent.
 	/// </summary>
+	[DataMember]
 	public Guid CaptainId { get; set; }
+	[DataMember]
 	public Guid DraftId { get; set; }
 }
 
