@@ -734,7 +734,7 @@ namespace Welrenia.Avalon.Client.Services
         {
             // Requires _myUser to be non-null. With no draft, the stale draft status and
             // information are cleared before returning to the home view.
-            if (_myUser.DraftId != Guid.Empty)
+            if ((_myUser.DraftId ?? Guid.Empty) != Guid.Empty)
             {
                 MainControlViewModel.CurrentMainControlViewModel.ApplicationCommands.CmdSetDraftViewCommand()
                     .ConfigureAwait(false);

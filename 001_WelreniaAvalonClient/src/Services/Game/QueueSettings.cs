@@ -20,7 +20,7 @@ public class QueueSettings : INotifyPropertyChanged {
     public bool CanQueue =>
         !IsStartingQueue && QueueFlags != 0
             && (LoginService.Instance?.MyUser?.IsGrouped == true ? (IsRanked
-                ? LoginService.Instance.MyUser.DraftId != Guid.Empty
+                ? (LoginService.Instance.MyUser.DraftId ?? Guid.Empty) != Guid.Empty
                 || (IsSkirmish || IsAllPick) && (IsStandard || IsClassic || IsRealmSpecific)
                 : IsSkirmish || IsAllPick) : IsSkirmish);
 

@@ -169,8 +169,8 @@ public class AskReadyArenaViewModel : INotifyPropertyChanged, IMultiView {
         // With no selected character there is no class to confirm.
         if (gameCharacterItemModel == null) return false;
 
-        // A DraftId of Guid.Empty means the user is not in a class draft, so bans do not apply.
-        var isNotOnClassDraft = _loginService?.MyUser?.DraftId == Guid.Empty;
+        // A DraftId of Guid.Empty, or none, means the user is not in a class draft, so bans do not apply.
+        var isNotOnClassDraft = (_loginService?.MyUser?.DraftId ?? Guid.Empty) == Guid.Empty;
 
         if (isNotOnClassDraft)
             return true;

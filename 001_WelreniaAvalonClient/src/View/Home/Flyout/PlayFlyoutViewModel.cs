@@ -217,7 +217,7 @@ namespace Welrenia.Avalon.Client.View.Home.Flyout
                             queueSettings.IsStartingQueue = true;
 
                             FindArenaMatch data = null;
-                            var draftId = this.LoginService.MyUser.DraftId;
+                            var draftId = this.LoginService.MyUser.DraftId ?? Guid.Empty;
                             // A draft id takes precedence. The request then carries only ArenaId,
                             // and the flags built above are not sent.
                             if (draftId != Guid.Empty)
