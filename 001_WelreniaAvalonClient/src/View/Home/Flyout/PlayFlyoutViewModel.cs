@@ -217,7 +217,7 @@ namespace Welrenia.Avalon.Client.View.Home.Flyout
                             queueSettings.IsStartingQueue = true;
 
                             FindArenaMatch data = null;
-                            var draftId = this.LoginService.MyUser.DraftId;
+                            var draftId = this.LoginService.MyUser.DraftId ?? Guid.Empty;
                             // A draft id takes precedence. The request then carries only ArenaId,
                             // and the flags built above are not sent.
                             if (draftId != Guid.Empty)
@@ -277,9 +277,13 @@ namespace Welrenia.Avalon.Client.View.Home.Flyout
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                this._log?.Error(e);
+                if (this.View != null)
+                {
+                    this.View.StatusMessageFlyoutView.Model.StatusMessage = "Error Finding Match";
+                }
             }
         }
 
