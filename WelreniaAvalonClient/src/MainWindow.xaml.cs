@@ -156,7 +156,7 @@ namespace Welrenia.Avalon.Client
             // Kept in a field so MainWindow_OnActivated can bring the dialog forward while it is
             // open.
             _exitDialog = new();
-            (_exitDialog as ExitWindow)?.ShowDialog();
+            _exitDialog?.ShowDialog();
 
             var result = _exitDialog?.Result;
             _exitDialog = null;

@@ -33,11 +33,11 @@ namespace Welrenia.Avalon.Client.View {
             return null;
         }
 
-        public static SolidColorBrush HighestColorBrush = new(Color.FromRgb((byte) 130, (byte) 218, (byte) 172));
-        public static SolidColorBrush HighColorBrush = new(Color.FromRgb((byte) 148, (byte) 218, (byte) 130));
-        public static SolidColorBrush MediumHighColorBrush = new(Color.FromRgb((byte) 218, (byte) 200, (byte) 130));
-        public static SolidColorBrush MediumColorBrush = new(Color.FromRgb((byte) 218, (byte) 176, (byte) 130));
-        public static SolidColorBrush LowColorBrush = new(Color.FromRgb((byte) 218, (byte) 156, (byte) 130));
-        public static SolidColorBrush LowestColorBrush = new(Color.FromRgb((byte) 218, (byte) 130, (byte) 130));
+        public static SolidColorBrush HighestColorBrush = new(Color.FromRgb(130, 218, 172));
+        public static SolidColorBrush HighColorBrush = new(Color.FromRgb(148, 218, 130));
+        public static SolidColorBrush MediumHighColorBrush = new(Color.FromRgb(218, 200, 130));
+        public static SolidColorBrush MediumColorBrush = new(Color.FromRgb(218, 176, 130));
+        public static SolidColorBrush LowColorBrush = new(Color.FromRgb(218, 156, 130));
+        public static SolidColorBrush LowestColorBrush = new(Color.FromRgb(218, 130, 130));
     }
 }

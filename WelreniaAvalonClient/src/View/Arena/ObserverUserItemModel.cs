@@ -124,7 +124,7 @@ public class ObserverUserItemModel : ComponentModel.INotifyPropertyChanged, ISta
                 var actualWidth = BarWidth;
                 // This is the width of the lost-health segment. With previous 80, current 50 and
                 // width 220, 220 * 0.30 = 66. After a heal, previous equals current, so this is 0.
-                var percent = (((int?)PreviousHealth - (int?)Health) * 0.01);
+                var percent = ((PreviousHealth - Health) * 0.01);
                 var result = actualWidth * percent;
                 return (int)result!;
             }
@@ -199,12 +199,12 @@ public class ObserverUserItemModel : ComponentModel.INotifyPropertyChanged, ISta
         {
             // Values are compared as int? so that a repeated value, including null to null, raises
             // no notifications.
-            if ((int?)value == (int?)health) return;
+            if (value == health) return;
 
             // A lifted comparison against null is false. So the first value after null stores null
             // as previous, and PreviousWidth stays 0. On a heal the loss segment collapses; on
             // damage it keeps the old value.
-            if ((int?)value > (int?)health)
+            if (value > health)
                 PreviousHealth = value;
             else
                 PreviousHealth = health;
@@ -228,7 +228,7 @@ public class ObserverUserItemModel : ComponentModel.INotifyPropertyChanged, ISta
         get => petHealth;
         set
         {
-            if ((int?)value == (int?)petHealth) return;
+            if (value == petHealth) return;
             petHealth = value;
             OnPropertyChanged(nameof(PetHealth));
             OnPropertyChanged(nameof(IsPetAlive));

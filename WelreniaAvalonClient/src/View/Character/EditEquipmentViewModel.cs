@@ -435,7 +435,7 @@ public class EditEquipmentViewModel : INotifyPropertyChanged, IDisposable
 										// example, position 10 gives (11 / 4) = 2 rows, so an
 										// offset of 88. Positions 0–2 give 0.
 										var currentPositionScroll =
-											(int)((1 + currentPosition) / 4) * 44;
+											(1 + currentPosition) / 4 * 44;
 										serchResults?.ScrollToVerticalOffset(
 											currentPositionScroll);
 									}

@@ -99,7 +99,7 @@ namespace Welrenia.Avalon.Client.View.Draft
                     // 7 wins of 10 games gives 0.7, which the P format shows as 70.00% in the
                     // current culture's style. Zero games does not throw, because the double
                     // division yields NaN or infinity.
-                    var winPercentage = (double)SelectedClassInformation.Wins / (double)SelectedClassInformation.TotalGames;
+                    var winPercentage = SelectedClassInformation.Wins / (double)SelectedClassInformation.TotalGames;
                     return $"{winPercentage:P}";
                 }
                 // Empty text rather than null while no class is selected.
@@ -114,7 +114,7 @@ namespace Welrenia.Avalon.Client.View.Draft
                 if (ArenaPlayed != null)
                 {
                     // Same arithmetic as the class figure, using total wins over total games.
-                    var winPercentage = (double)ArenaPlayed.TotalWins / (double)ArenaPlayed.TotalGames;
+                    var winPercentage = ArenaPlayed.TotalWins / (double)ArenaPlayed.TotalGames;
                     return $"{winPercentage:P}";
                 }
                 return "";

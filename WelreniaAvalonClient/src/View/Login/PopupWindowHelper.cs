@@ -28,10 +28,10 @@ public static class PopupWindowHelper
             // WPF units.
             var popupWindow = new Window()
             {
-                Width  = (double)windowFeatures.Width,
-                Height = (double)windowFeatures.Height,
-                Left   = (double)windowFeatures.Left,
-                Top    = (double)windowFeatures.Top,
+                Width  = windowFeatures.Width,
+                Height = windowFeatures.Height,
+                Left   = windowFeatures.Left,
+                Top    = windowFeatures.Top,
                 Title  = frameInfo.Name,
             };
             var historyWebView = new global::Microsoft.Web.WebView2.Wpf.WebView2

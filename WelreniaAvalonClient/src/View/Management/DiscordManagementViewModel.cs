@@ -116,7 +116,7 @@ public class DiscordManagementViewModel : INotifyPropertyChanged
 	{
 		get
 		{
-			if ((object)moveInGameUsersToLobbyCommand != null)
+			if (moveInGameUsersToLobbyCommand != null)
 			{
 				return moveInGameUsersToLobbyCommand;
 			}
@@ -133,7 +133,7 @@ public class DiscordManagementViewModel : INotifyPropertyChanged
 	{
 		get
 		{
-			if ((object)moveUserToChannelCommand != null)
+			if (moveUserToChannelCommand != null)
 			{
 				return moveUserToChannelCommand;
 			}
@@ -150,7 +150,7 @@ public class DiscordManagementViewModel : INotifyPropertyChanged
 	{
 		get
 		{
-			if ((object)refreshChannelsCommand != null)
+			if (refreshChannelsCommand != null)
 			{
 				return refreshChannelsCommand;
 			}
@@ -287,7 +287,7 @@ public class DiscordManagementViewModel : INotifyPropertyChanged
 							// A user is placed only if Channels already holds their voice channel.
 							// Users with no voice channel, or an unlisted one, are dropped, so
 							// channels must be loaded first.
-							AvalonDiscordChannelItemModel firstOrDefault = Channels.FirstOrDefault((AvalonDiscordChannelItemModel o) => o.Id == (ulong?)discordUser.VoiceChannel?.Id);
+							AvalonDiscordChannelItemModel firstOrDefault = Channels.FirstOrDefault((AvalonDiscordChannelItemModel o) => o.Id == (discordUser.VoiceChannel?.Id));
 							if (firstOrDefault != null)
 							{
 								firstOrDefault.Users.Add(discordUser.ConvertTo<AvalonDiscordUserItemModel>());
