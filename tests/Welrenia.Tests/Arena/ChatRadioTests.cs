@@ -5,7 +5,7 @@ namespace Welrenia.Tests.Arena;
 
 public class ChatRadioTests
 {
-    // E6: a key picks the child of the current node that carries its label, by position; a branch
+    // A key picks the child of the current node that carries its label, by position; a branch
     // becomes the current node, and a key or position that is not there changes nothing.
     [Fact]
     public void SelectCategoryOption_OpensBranchesByKeyLabel()

@@ -9,7 +9,7 @@ namespace Welrenia.Tests.Draft;
 
 public class DraftProfileTests
 {
-    // J2: the ban list groups each class under its realm; Other has none.
+    // The ban list groups each class under its realm; Other has none.
     [Fact]
     public void BanListClassesGroupUnderTheirRealm()
     {
@@ -18,7 +18,7 @@ public class DraftProfileTests
         Assert.Equal(ERealm.None, new ClassCompositeItemModel { Class = EAvalonValidClassBans.Other }.Realm);
     }
 
-    // J7: a drafted player's total win rate is wins over games.
+    // A drafted player's total win rate is wins over games.
     [Fact]
     public void DraftPlayerWinRateIsWinsOverGames()
     {
@@ -31,7 +31,7 @@ public class DraftProfileTests
         Assert.Equal("", new DraftPlayerCompositeItemModel().TotalWinPercentage);
     }
 
-    // L1: a class's win-rate figure, and the three Mauler ids shown under one name.
+    // A class's win-rate figure, and the three Mauler ids shown under one name.
     [Fact]
     public void ClassWinRateFigureAndMaulerName()
     {
@@ -42,7 +42,7 @@ public class DraftProfileTests
         Assert.Equal(0d, new ArenaClassInformationItemModel { Wins = 0, TotalGames = 0 }.WinPercentage);
     }
 
-    // L1: captain statistics give the set and game win rates.
+    // Captain statistics give the set and game win rates.
     [Fact]
     public void CaptainWinRates()
     {

@@ -14,7 +14,7 @@ namespace Welrenia.Tests.Home;
 [Collection(nameof(LoginServiceCollection))]
 public class HomeRulesTests
 {
-    // D1: a user who is not grouped with others and not a friend is listed by connection status.
+    // A user who is not grouped with others and not a friend is listed by connection status.
     [Theory]
     [InlineData(EUserConnectionStatus.Online, (int)EUserCategory.Online)]
     [InlineData(EUserConnectionStatus.Offline, (int)EUserCategory.Offline)]
@@ -26,7 +26,7 @@ public class HomeRulesTests
         Assert.Equal((EUserCategory)expected, user.UserCategory);
     }
 
-    // D1: being grouped with at least one other player wins over the connection status; a group
+    // Being grouped with at least one other player wins over the connection status; a group
     // of one does not count. IsGrouped's setter looks the group up through the WPF application's
     // container, so only its backing field is set directly.
     [Fact]
@@ -40,7 +40,7 @@ public class HomeRulesTests
         Assert.Equal(EUserCategory.Grouped, user.UserCategory);
     }
 
-    // D2: the "Last online" text names only the largest elapsed unit; a few seconds is "just now".
+    // The "Last online" text names only the largest elapsed unit; a few seconds is "just now".
     [Fact]
     public void LastOnline_NamesTheLargestUnit()
     {
@@ -50,7 +50,7 @@ public class HomeRulesTests
         Assert.Equal("just now", TimeSpan.FromSeconds(4).PeriodOfTimeOutput());
     }
 
-    // D5: the editable name must start upper-case and hold 3-18 letters.
+    // The editable name must start upper-case and hold 3-18 letters.
     [Theory]
     [InlineData("Abc", true)]
     [InlineData("Ab", false)]
@@ -67,7 +67,7 @@ public class HomeRulesTests
             Assert.IsType<ValidationException>(exception);
     }
 
-    // G2: joining without a named lobby takes the first public one in the list.
+    // Joining without a named lobby takes the first public one in the list.
     [Fact]
     public void FirstAvailableLobby_IsTheFirstPublicLobby()
     {
@@ -84,7 +84,7 @@ public class HomeRulesTests
         Assert.Same(firstPublic, lobbyService.FirstAvailableLobby);
     }
 
-    // D1: with nobody in a draft, no other player counts as a draft opponent.
+    // With nobody in a draft, no other player counts as a draft opponent.
     [Fact]
     public void DraftOpponent_NeedsADraft()
     {
