@@ -2192,17 +2192,17 @@ public class ProfileViewModel : INotifyPropertyChanged, IConnectedHomeView
 
         ct.ThrowIfCancellationRequested();
 
-        var resp2 = new GetProfileStatsResponse();
+        var statsResponse = new GetProfileStatsResponse();
 
         if (!string.IsNullOrWhiteSpace(nickname))
         {
-            resp2 = await HttpUtil.Request<GetProfileStatsResponse>(webCl,
+            statsResponse = await HttpUtil.Request<GetProfileStatsResponse>(webCl,
                 new GetProfileStats { ArenaNickname = nickname });
         }
 
         ct.ThrowIfCancellationRequested();
 
-        ProfileStats = resp2?.ProfileStats;
+        ProfileStats = statsResponse?.ProfileStats;
     }
 
     protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)

@@ -176,9 +176,9 @@ public class GameLoginSettings : INotifyPropertyChanged, ISettingsFile
                 // Switching to a login of another account drops the selected character, which
                 // belongs to the old account. Reselecting the same AccountId keeps it. Setting
                 // null leaves it untouched.
-                var g1 = LoginService.Instance.GameService.SelectedCharacterLogin?.AccountId;
-                var g2 = value.AccountId;
-                if(g1 != g2)
+                var selectedAccountId = LoginService.Instance.GameService.SelectedCharacterLogin?.AccountId;
+                var newAccountId = value.AccountId;
+                if(selectedAccountId != newAccountId)
                     LoginService.Instance.GameService.SetCharacterLogin(null);
             }
             

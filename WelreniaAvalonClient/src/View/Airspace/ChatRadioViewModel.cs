@@ -182,7 +182,6 @@ public class ChatRadioViewModel : INotifyPropertyChanged
         if (IsClosing) return;
 
         var user = LoginService.Instance.MyUser.UserId;
-        var gvw = GameViewModel.CurrentGameViewModel;
 
         // The callout's display name is what the server receives as RadioCommand.
         var response = HttpUtil.Request<RalvoZa.Controllers.Lobby.Lobby.SendChatRadioResponse>(LoginService.Instance.GetDefaultAuthClient(),

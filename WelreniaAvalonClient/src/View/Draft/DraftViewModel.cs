@@ -1359,7 +1359,7 @@ public class DraftViewModel : INotifyPropertyChanged, IDisposable
 
                 using var webCl = LoginService.Instance.GetDefaultWebAuthClient();
 
-                var resp2 = includeClass ? await HttpUtil.Request<GetClassInformationResponse>(
+                var classResponse = includeClass ? await HttpUtil.Request<GetClassInformationResponse>(
                     webCl,
                     new GetClassInformation
                     {
@@ -1374,7 +1374,7 @@ public class DraftViewModel : INotifyPropertyChanged, IDisposable
                 }
                 else if (SelectedCompositePlayer is { } comp)
                 {
-                    comp.ClassPlayedData = new(resp2?.ArenaPlayedInformation?.ArenaClasses?
+                    comp.ClassPlayedData = new(classResponse?.ArenaPlayedInformation?.ArenaClasses?
                             .ConvertTo<List<ArenaClassInformationItemModel>>()?
                             .OrderByDescending(o => o.TotalGames)
                             .ToList() ?? new List<ArenaClassInformationItemModel>());
@@ -1451,10 +1451,10 @@ public class DraftViewModel : INotifyPropertyChanged, IDisposable
                     _ => 0
                 };
 
-                var resp2 = new GetClassInformationResponse();
+                var classResponse = new GetClassInformationResponse();
                 if (!string.IsNullOrWhiteSpace(arenaNickname))
                 {
-                    resp2 = await HttpUtil.Request<GetClassInformationResponse>(
+                    classResponse = await HttpUtil.Request<GetClassInformationResponse>(
                         webCl,
                         new GetClassInformation
                         {
@@ -1466,7 +1466,7 @@ public class DraftViewModel : INotifyPropertyChanged, IDisposable
 
                 if (SelectedCompositePlayer is { } comp)
                 {
-                    comp.ClassPlayedData = new(resp2?.ArenaPlayedInformation?.ArenaClasses?
+                    comp.ClassPlayedData = new(classResponse?.ArenaPlayedInformation?.ArenaClasses?
                               .ConvertTo<List<ArenaClassInformationItemModel>>()?
                               .OrderByDescending(o => o.TotalGames)
                               .ToList() ?? []);
