@@ -335,8 +335,7 @@ public partial class AirspaceWindow : MetroWindow, INotifyPropertyChanged
                 SetWindowLong(_windowHandle, -16, style);
 
 
-                const int gwlExstyle = -20;
-                var exStyle = GetWindowLong(_windowHandle, gwlExstyle);
+                var exStyle = GetWindowLong(_windowHandle, GWL_EXSTYLE);
 
                 // WS_EX_CONTROLPARENT | WS_EX_NOPARENTNOTIFY | WS_EX_LAYERED | WS_EX_NOACTIVATE | WS_EX_TRANSPARENT
                 exStyle |= 0x00010000
@@ -350,7 +349,7 @@ public partial class AirspaceWindow : MetroWindow, INotifyPropertyChanged
                 // Layered plus transparent lets mouse input pass through the overlay, and
                 // no-activate keeps it from taking focus. Clearing the tool-window and app-window
                 // bits keeps it off the taskbar and Alt+Tab.
-                SetWindowLong(_windowHandle, gwlExstyle, exStyle);
+                SetWindowLong(_windowHandle, GWL_EXSTYLE, exStyle);
                 // Order of the two calls: first the overlay becomes a child of the WinForms host,
                 // then that host becomes a child of the owner window.
                 CommonWindowUtil.SetParent(_windowHandle, _background.Handle);
