@@ -16,7 +16,7 @@ public class FloatingTextSizeConverter : IValueConverter
             // The scale is Value × 0.021, capped at 3, so text tops out at 39, or 43.29 when crit.
             // At Value 100 the size is 27.3, or 30.3 when crit. At Value 10 it is 2.73, which is
             // raised to the 14 floor.
-            float increase = (float)Math.Min(3, (item.Value * .021));
+            float increase = (float)Math.Min(3, item.Value * .021);
 
             size *= increase;
             if (item.Crit)

@@ -287,17 +287,17 @@ public class DiscordManagementViewModel : INotifyPropertyChanged
 							// A user is placed only if Channels already holds their voice channel.
 							// Users with no voice channel, or an unlisted one, are dropped, so
 							// channels must be loaded first.
-							AvalonDiscordChannelItemModel firstOrDefault = Channels.FirstOrDefault((AvalonDiscordChannelItemModel o) => o.Id == (discordUser.VoiceChannel?.Id));
-							if (firstOrDefault != null)
+							AvalonDiscordChannelItemModel voiceChannel = Channels.FirstOrDefault((AvalonDiscordChannelItemModel o) => o.Id == discordUser.VoiceChannel?.Id);
+							if (voiceChannel != null)
 							{
-								firstOrDefault.Users.Add(discordUser.ConvertTo<AvalonDiscordUserItemModel>());
+								voiceChannel.Users.Add(discordUser.ConvertTo<AvalonDiscordUserItemModel>());
 							}
 						}
 					}
 				}
 				finally
 				{
-					((IDisposable)cl)?.Dispose();
+					cl?.Dispose();
 				}
 			});
 		}
@@ -337,7 +337,7 @@ public class DiscordManagementViewModel : INotifyPropertyChanged
 				}
 				finally
 				{
-					((IDisposable)cl)?.Dispose();
+					cl?.Dispose();
 				}
 			});
 			// Users are loaded only after the channel list is rebuilt, because placing them needs
@@ -442,7 +442,7 @@ public class DiscordManagementViewModel : INotifyPropertyChanged
 				}
 				finally
 				{
-					((IDisposable)cl)?.Dispose();
+					cl?.Dispose();
 				}
 			}
 			catch (Exception obj3)
