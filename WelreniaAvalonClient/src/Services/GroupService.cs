@@ -80,9 +80,9 @@ namespace Welrenia.Avalon.Client.Services
             _loginService = loginService;
             _gameService = gameService;
 
-            SubscriptionService.ClientStatusChange += LoginServiceOnClientStatusChange;
-            SubscriptionService.GroupUpdateRequested += LoginServiceOnGroupUpdateRequested;
-            SubscriptionService.ChatResponseReceived += LoginServiceOnChatResponseReceived;
+            SubscriptionService.ClientStatusChange += SubscriptionServiceOnClientStatusChange;
+            SubscriptionService.GroupUpdateRequested += SubscriptionServiceOnGroupUpdateRequested;
+            SubscriptionService.ChatResponseReceived += SubscriptionServiceOnChatResponseReceived;
         }
 
         public async Task CmdRefreshGroup(Guid groupId = default)
@@ -624,7 +624,7 @@ namespace Welrenia.Avalon.Client.Services
             }
         }
 
-        private void LoginServiceOnChatResponseReceived(Guid arg1, ChatMessageItemModel chatMessage)
+        private void SubscriptionServiceOnChatResponseReceived(Guid arg1, ChatMessageItemModel chatMessage)
         {
             try
             {
@@ -646,7 +646,7 @@ namespace Welrenia.Avalon.Client.Services
             }
         }
 
-        private async void LoginServiceOnGroupUpdateRequested(ApiAvalonGroup group)
+        private async void SubscriptionServiceOnGroupUpdateRequested(ApiAvalonGroup group)
         {
             await Application.Current.Dispatcher.Invoke(async () =>
             {
@@ -720,7 +720,7 @@ namespace Welrenia.Avalon.Client.Services
             });
         }
 
-        private async void LoginServiceOnClientStatusChange(ClientStatusChange statusUpdate)
+        private async void SubscriptionServiceOnClientStatusChange(ClientStatusChange statusUpdate)
         {
             try
             {

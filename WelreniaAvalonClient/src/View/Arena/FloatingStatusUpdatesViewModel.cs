@@ -43,7 +43,7 @@ public class FloatingStatusUpdatesViewModel : INotifyPropertyChanged, IDisposabl
 
         // These handlers can run on any thread, so they only enqueue and never touch the bound
         // collections.
-        SubscriptionService.FloatingStatusUpdate += OnLoginServiceOnFloatingStatusUpdate;
+        SubscriptionService.FloatingStatusUpdate += SubscriptionServiceOnFloatingStatusUpdate;
         SubscriptionService.AbilityCooldown      += SubscriptionServiceOnAbilityCooldown;
         
         RuntimeSettings = configManager.RuntimeSettings;
@@ -207,7 +207,7 @@ public class FloatingStatusUpdatesViewModel : INotifyPropertyChanged, IDisposabl
         ExpireStats(DamageTaken, now);
     }
 
-    private void OnLoginServiceOnFloatingStatusUpdate(FloatingStatusUpdate message)
+    private void SubscriptionServiceOnFloatingStatusUpdate(FloatingStatusUpdate message)
     {
         // Message types other than these three are dropped.
         switch (message.MessageType)

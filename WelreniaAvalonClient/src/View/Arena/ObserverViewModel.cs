@@ -269,8 +269,8 @@ namespace Welrenia.Avalon.Client.View.Arena
             RuntimeSettings.RuntimeOverlaySettings.OverlayGroupWindowSettings.PropertyChanged += RuntimeOverlaySettingsOnPropertyChanged;
 
             SubscriptionService.ObserverArenaStatusChanged += OnObserverArenaStatusChanged;
-            SubscriptionService.OverlayRefreshRequired += LoginServiceOnOverlayRefreshRequired;
-            SubscriptionService.ArenaStatisticUpdate += LoginServiceOnArenaStatisticUpdate;
+            SubscriptionService.OverlayRefreshRequired += SubscriptionServiceOnOverlayRefreshRequired;
+            SubscriptionService.ArenaStatisticUpdate += SubscriptionServiceOnArenaStatisticUpdate;
 
             // This DispatcherTimer constructor starts the timer immediately on the dispatcher of
             // the constructing thread. The view model must therefore be created on the UI thread.
@@ -285,8 +285,8 @@ namespace Welrenia.Avalon.Client.View.Arena
         public void Dispose()
         {
             SubscriptionService.ObserverArenaStatusChanged -= OnObserverArenaStatusChanged;
-            SubscriptionService.OverlayRefreshRequired -= LoginServiceOnOverlayRefreshRequired;
-            SubscriptionService.ArenaStatisticUpdate -= LoginServiceOnArenaStatisticUpdate;
+            SubscriptionService.OverlayRefreshRequired -= SubscriptionServiceOnOverlayRefreshRequired;
+            SubscriptionService.ArenaStatisticUpdate -= SubscriptionServiceOnArenaStatisticUpdate;
             RuntimeSettings.RuntimeOverlaySettings.OverlayGroupWindowSettings.PropertyChanged -= RuntimeOverlaySettingsOnPropertyChanged;
             GroupService.Instance.MyUserUpdated -= OnInstanceOnMyUserUpdated;
             this.ArenaStatisticListModel.PercentUpdated -= ArenaStatisticListModelOnPercentUpdated;
@@ -1015,7 +1015,7 @@ namespace Welrenia.Avalon.Client.View.Arena
             this.View.AutoSizedGridView.UpdateColumns();
         }
 
-        private void LoginServiceOnArenaStatisticUpdate(StatisticArenaUpdates obj)
+        private void SubscriptionServiceOnArenaStatisticUpdate(StatisticArenaUpdates obj)
         {
             try
             {
@@ -1130,7 +1130,7 @@ namespace Welrenia.Avalon.Client.View.Arena
             }
         }
 
-        private void LoginServiceOnOverlayRefreshRequired(GetObserverPlayerDetails obj)
+        private void SubscriptionServiceOnOverlayRefreshRequired(GetObserverPlayerDetails obj)
         {
             // Fire-and-forget. The refresh logs its own exceptions.
             CmdRefreshStatusesCommand().ConfigureAwait(false);

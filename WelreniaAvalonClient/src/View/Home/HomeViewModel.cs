@@ -543,9 +543,9 @@ namespace Welrenia.Avalon.Client.View.Home
             GameService.IsQueuedChanged -= IsQueuedChanged;
             SubscriptionService.ChatResponseReceived -= ChatServiceOnChatResponseReceived;
             SubscriptionService.ChannelUpdateRequested -= ChatServiceOnChannelUpdateRequested;
-            SubscriptionService.ChannelLeaveRequested -= LoginServiceOnChannelLeaveRequested;
-            SubscriptionService.WebsocketReconnected -= LoginServiceOnWebsocketReconnected;
-            SubscriptionService.UserWasBanned -= LoginServiceOnUserWasBanned;
+            SubscriptionService.ChannelLeaveRequested -= SubscriptionServiceOnChannelLeaveRequested;
+            SubscriptionService.WebsocketReconnected -= SubscriptionServiceOnWebsocketReconnected;
+            SubscriptionService.UserWasBanned -= SubscriptionServiceOnUserWasBanned;
         }
 
         private void Subscribe()
@@ -554,9 +554,9 @@ namespace Welrenia.Avalon.Client.View.Home
             GameService.IsQueuedChanged += IsQueuedChanged;
             SubscriptionService.ChatResponseReceived += ChatServiceOnChatResponseReceived;
             SubscriptionService.ChannelUpdateRequested += ChatServiceOnChannelUpdateRequested;
-            SubscriptionService.ChannelLeaveRequested += LoginServiceOnChannelLeaveRequested;
-            SubscriptionService.WebsocketReconnected += LoginServiceOnWebsocketReconnected;
-            SubscriptionService.UserWasBanned += LoginServiceOnUserWasBanned;
+            SubscriptionService.ChannelLeaveRequested += SubscriptionServiceOnChannelLeaveRequested;
+            SubscriptionService.WebsocketReconnected += SubscriptionServiceOnWebsocketReconnected;
+            SubscriptionService.UserWasBanned += SubscriptionServiceOnUserWasBanned;
         }
 
         /// <summary>
@@ -1016,7 +1016,7 @@ namespace Welrenia.Avalon.Client.View.Home
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        private void LoginServiceOnUserWasBanned(Guid userId)
+        private void SubscriptionServiceOnUserWasBanned(Guid userId)
         {
             try
             {
@@ -1054,7 +1054,7 @@ namespace Welrenia.Avalon.Client.View.Home
             catch (Exception) { }
         }
 
-        private void LoginServiceOnWebsocketReconnected()
+        private void SubscriptionServiceOnWebsocketReconnected()
         {
             JoinDefaultChatChannel();
         }
@@ -1234,7 +1234,7 @@ namespace Welrenia.Avalon.Client.View.Home
             _ = obj as MetroTabItem;
         }
 
-        private void LoginServiceOnChannelLeaveRequested(AvalonChatChannel avalonChatChannel)
+        private void SubscriptionServiceOnChannelLeaveRequested(AvalonChatChannel avalonChatChannel)
         {
             // The match is by channel id. A null channel object matches nothing, so the handler
             // does nothing.
