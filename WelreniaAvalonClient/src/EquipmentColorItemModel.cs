@@ -55,8 +55,7 @@ public class EquipmentColorItemModel : INotifyPropertyChanged
     public static System.Drawing.Color ToDrawingColor(Color mediaColor)
     {
         // Alpha is copied as well; FromRgb above always sets it to 255.
-        var col = System.Drawing.Color.FromArgb(mediaColor.A, mediaColor.R, mediaColor.G, mediaColor.B);
-        return col;
+        return System.Drawing.Color.FromArgb(mediaColor.A, mediaColor.R, mediaColor.G, mediaColor.B);
     }
 
     [NotifyPropertyChangedInvocator]
