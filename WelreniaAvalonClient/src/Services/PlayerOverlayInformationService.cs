@@ -18,7 +18,7 @@ public class PlayerOverlayInformationService : INotifyPropertyChanged
     
     private const int CURRENT_TARGET_OID_ADDR = 0x14F1950;
     private const int CURRENT_TARGET_NAME_ADDR = 0x14C6A88;
-    private const int CURRENT_ENDRUANCE_ADDR = 0x14C6608;
+    private const int CURRENT_ENDURANCE_ADDR = 0x14C6608;
     private const int CURRENT_POWER_ADDR = 0x14C6604;
     private const int CURRENT_HEALTH_ADDR = 0x14C6600;
     private const int CURRENT_TARGET_HEALTH_ADDR = 0x14C6614;
@@ -236,7 +236,7 @@ public class PlayerOverlayInformationService : INotifyPropertyChanged
     {
         try
         {
-            if (BasicInject.ReadProcessMemory(_overlayProcessHookId, CURRENT_ENDRUANCE_ADDR, buffer, buffer.Length,
+            if (BasicInject.ReadProcessMemory(_overlayProcessHookId, CURRENT_ENDURANCE_ADDR, buffer, buffer.Length,
                     out _)) CurrentEndurance = BitConverter.ToInt32(buffer);
         }
         catch (Exception)

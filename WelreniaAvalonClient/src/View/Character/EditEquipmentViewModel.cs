@@ -429,14 +429,14 @@ public class EditEquipmentViewModel : INotifyPropertyChanged, IDisposable
 									{
 										ItemSearchCollectionViewSource.View.MoveCurrentTo(selectedSearchItem);
 										var currentPosition = ItemSearchCollectionViewSource.View.CurrentPosition;
-										var serchResults =
+										var searchResults =
 											EquipmentListView.FindChild<ScrollViewer>();
 										// Assumes 4 results per row and 44 px per row. For
 										// example, position 10 gives (11 / 4) = 2 rows, so an
 										// offset of 88. Positions 0–2 give 0.
 										var currentPositionScroll =
 											(1 + currentPosition) / 4 * 44;
-										serchResults?.ScrollToVerticalOffset(
+										searchResults?.ScrollToVerticalOffset(
 											currentPositionScroll);
 									}
 								}
