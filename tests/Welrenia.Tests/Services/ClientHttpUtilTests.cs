@@ -42,6 +42,19 @@ public class ClientHttpUtilTests
     }
 
     [Fact]
+    public async Task LinkAccount_SendsThePasswordInTheBody_NotTheUrl()
+    {
+        using var server = new LoopbackServer("{\"Success\":true}");
+        using var client = server.CreateClient();
+
+        await ClientHttpUtil.Request(client, new LinkAccount { AccountName = "Ann", Password = "hunter2" });
+        await server.Handled;
+
+        Assert.DoesNotContain("hunter2", server.Url.ToString());
+        Assert.Contains("\"hunter2\"", server.Body);
+    }
+
+    [Fact]
     public void GuidList_IsJoinedInTheQuery()
     {
         var first = Guid.NewGuid();
