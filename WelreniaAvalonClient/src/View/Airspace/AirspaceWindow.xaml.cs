@@ -321,7 +321,7 @@ public partial class AirspaceWindow : MetroWindow, INotifyPropertyChanged
         _windowHandle = _windowInteropHelper.Handle;
         if (_windowHandle != IntPtr.Zero && !_hooked)
         {
-            var wndhostInteropHelper = new WindowInteropHelper(_windowHost);
+            var wndhostInteropHelper = _windowHost != null ? new WindowInteropHelper(_windowHost) : null;
             if (_windowHost != null && _background.Handle != IntPtr.Zero &&
                 wndhostInteropHelper.Handle != IntPtr.Zero)
             {
@@ -466,7 +466,7 @@ public partial class AirspaceWindow : MetroWindow, INotifyPropertyChanged
 
     private void AirspaceWindow_OnClosing(object? sender, CancelEventArgs e)
     {
-        e.Cancel = true;
+        if (_isAttached) e.Cancel = true;
     }
 
     private void AirspaceWindow_OnActivated(object? sender, EventArgs e)
