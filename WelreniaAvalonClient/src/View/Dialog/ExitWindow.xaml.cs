@@ -87,15 +87,16 @@ namespace Welrenia.Avalon.Client.View.Dialog
 
         private void NoButtonBase_OnClick(object sender, RoutedEventArgs e)
         {
-            Close();
-            // Result tells the dialog caller which button closed the window.
+            // Result tells the dialog caller which button closed the window. It is set before
+            // Close, because Closed already hands it to the caller.
             Result = new DialogResult(ButtonResult.No);
+            Close();
         }
 
         private void YesButtonBase_OnClick(object sender, RoutedEventArgs e)
         {
-            Close();
             Result = new DialogResult(ButtonResult.Yes);
+            Close();
         }
 
         private void UIElement_OnPreviewMouseDown(object sender, MouseButtonEventArgs e)
