@@ -19,7 +19,7 @@ public abstract class DelegateCommandBase : ICommand
 
     public event EventHandler CanExecuteChanged;
 
-    private void RaiseCanExecuteChanged()
+    public void RaiseCanExecuteChanged()
     {
         var handler = CanExecuteChanged;
         if (handler == null)

@@ -2387,6 +2387,8 @@ public class ProfileViewModel : INotifyPropertyChanged, IConnectedHomeView
 
             // Keeps the checked-only view in step with each toggle.
             ControlUtil.RefreshView(CheckedClassFilterCollectionViewSource);
+            // The collection itself never changes, so the clear button is re-checked here.
+            ClearSelectedClassFilterCommand.RaiseCanExecuteChanged();
         }
     }
 
