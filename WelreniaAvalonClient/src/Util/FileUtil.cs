@@ -26,8 +26,8 @@ namespace Welrenia.Avalon.Client.Util
                 {
                     var temppath = Path.Combine(destDirName, file.Name);
                     // Existing destination files are not overwritten. Any exception, including a
-                    // missing source, ends the whole copy silently and leaves already copied files
-                    // in place.
+                    // missing source, ends the whole copy, leaves already copied files in place and
+                    // reaches the caller.
                     file.CopyTo(temppath, false);
                 }
 
@@ -38,9 +38,9 @@ namespace Welrenia.Avalon.Client.Util
                         DirectoryCopy(subdir.FullName, temppath, copySubDirs);
                     }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                // ignored
+                throw;
             }
         }
     }
