@@ -1431,7 +1431,7 @@ public class ProfileViewModel : INotifyPropertyChanged, IConnectedHomeView
             {
                 // Only the first row of the match is checked. No replay opens when that row has no
                 // video id.
-                var matchSelectedResult = resp.Scoardboards.FirstOrDefault(o => o.MatchId == result);
+                var matchSelectedResult = resp.Scoardboards?.FirstOrDefault(o => o.MatchId == result);
 
                 if (matchSelectedResult is not null && !string.IsNullOrWhiteSpace(matchSelectedResult.TwitchVideoId))
                 {

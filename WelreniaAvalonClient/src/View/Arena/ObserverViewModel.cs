@@ -898,7 +898,7 @@ namespace Welrenia.Avalon.Client.View.Arena
                         MatchId = ScoreboardMatchId
                     });
 
-                if (ret != null)
+                if (ret?.Scoardboards != null)
                 {
                     await LoadScoreboardAsync(ret.Scoardboards);
                 }
