@@ -218,11 +218,14 @@ namespace Welrenia.Avalon.Client.View.Logs
         {
             try
             {
-                _readingLocalLogCancellationTokenSource = new CancellationTokenSource();
+                // A reader left from an earlier start is cancelled and its lines cleared, so only
+                // one reader tails the file.
+                StopReadingLocalFile();
+                var cancellationTokenSource = _readingLocalLogCancellationTokenSource = new CancellationTokenSource();
 
                 // The token only stops the task from starting if it is already cancelled. After
-                // that, the loop itself polls for cancellation.
-                Task.Factory.StartNew(ReadLocalFile, _readingLocalLogCancellationTokenSource.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+                // that, the loop itself polls its own token for cancellation.
+                Task.Factory.StartNew(() => ReadLocalFile(cancellationTokenSource.Token), cancellationTokenSource.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
             }
             catch (Exception ex)
             {
@@ -231,7 +234,7 @@ namespace Welrenia.Avalon.Client.View.Logs
 
         public event Action LogReadComplete;
 
-        private async Task ReadLocalFile()
+        private async Task ReadLocalFile(CancellationToken cancellationToken)
         {
             await Task.Run(async () =>
             {
@@ -245,7 +248,7 @@ namespace Welrenia.Avalon.Client.View.Logs
                     string line = "";
                     bool wroteline = false;
 
-                    while (!_readingLocalLogCancellationTokenSource.IsCancellationRequested)
+                    while (!cancellationToken.IsCancellationRequested)
                     {
                         // ReadLine returns null at the current end of the file. The loop then
                         // waits one second and tries again, which picks up appended lines.
