@@ -1005,7 +1005,7 @@ public class ProfileViewModel : INotifyPropertyChanged, IConnectedHomeView
             if (value == _proSelectedDateFilter) return;
             _proSelectedDateFilter = value;
             OnPropertyChanged();
-            _ = CmdRefreshScoreboards();
+            _ = CmdRefreshScoreboards(false, _userRefreshCancellationTokenSource.Token);
             OnPropertyChanged(nameof(IsDefaultFilters));
         }
     }
@@ -1061,7 +1061,7 @@ public class ProfileViewModel : INotifyPropertyChanged, IConnectedHomeView
             if (value == _proSelectedResultFilter) return;
             _proSelectedResultFilter = value;
             OnPropertyChanged();
-            _ = CmdRefreshScoreboards();
+            _ = CmdRefreshScoreboards(false, _userRefreshCancellationTokenSource.Token);
             OnPropertyChanged(nameof(IsDefaultFilters));
         }
     }
@@ -1807,7 +1807,8 @@ public class ProfileViewModel : INotifyPropertyChanged, IConnectedHomeView
         {
             // Runs on the dispatcher because these setters raise bound notifications and clear
             // bound collections. The date and result setters start their own scoreboard load
-            // whenever their value changes.
+            // whenever their value changes, under the current user's token, so a ChangeUser that
+            // follows cancels that load and starts its own.
             Application.Current.Dispatcher.Invoke(() =>
             {
                 ProfileStats = null;
