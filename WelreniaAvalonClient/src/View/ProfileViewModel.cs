@@ -1005,7 +1005,7 @@ public class ProfileViewModel : INotifyPropertyChanged, IConnectedHomeView
             if (value == _proSelectedDateFilter) return;
             _proSelectedDateFilter = value;
             OnPropertyChanged();
-            _ = CmdRefreshScoreboards();
+            _ = CmdRefreshScoreboards(false, _userRefreshCancellationTokenSource.Token);
             OnPropertyChanged(nameof(IsDefaultFilters));
         }
     }
@@ -1061,7 +1061,7 @@ public class ProfileViewModel : INotifyPropertyChanged, IConnectedHomeView
             if (value == _proSelectedResultFilter) return;
             _proSelectedResultFilter = value;
             OnPropertyChanged();
-            _ = CmdRefreshScoreboards();
+            _ = CmdRefreshScoreboards(false, _userRefreshCancellationTokenSource.Token);
             OnPropertyChanged(nameof(IsDefaultFilters));
         }
     }
@@ -1431,7 +1431,7 @@ public class ProfileViewModel : INotifyPropertyChanged, IConnectedHomeView
             {
                 // Only the first row of the match is checked. No replay opens when that row has no
                 // video id.
-                var matchSelectedResult = resp.Scoardboards.FirstOrDefault(o => o.MatchId == result);
+                var matchSelectedResult = resp.Scoardboards?.FirstOrDefault(o => o.MatchId == result);
 
                 if (matchSelectedResult is not null && !string.IsNullOrWhiteSpace(matchSelectedResult.TwitchVideoId))
                 {
@@ -1807,7 +1807,8 @@ public class ProfileViewModel : INotifyPropertyChanged, IConnectedHomeView
         {
             // Runs on the dispatcher because these setters raise bound notifications and clear
             // bound collections. The date and result setters start their own scoreboard load
-            // whenever their value changes.
+            // whenever their value changes, under the current user's token, so a ChangeUser that
+            // follows cancels that load and starts its own.
             Application.Current.Dispatcher.Invoke(() =>
             {
                 ProfileStats = null;
@@ -2387,6 +2388,8 @@ public class ProfileViewModel : INotifyPropertyChanged, IConnectedHomeView
 
             // Keeps the checked-only view in step with each toggle.
             ControlUtil.RefreshView(CheckedClassFilterCollectionViewSource);
+            // The collection itself never changes, so the clear button is re-checked here.
+            ClearSelectedClassFilterCommand.RaiseCanExecuteChanged();
         }
     }
 
